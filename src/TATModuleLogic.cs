@@ -6,13 +6,8 @@ using Brisalin.LANLEVO.PRD.Basics.BaseResources.Constant;
 using Brisalin.LANLEVO.PRD.Basics.DataAccess;
 using Brisalin.LANLEVO.PRD.Service.DataModels;
 using Brisalin.LANLEVO.PRD.WCF.DataModels;
-using Brisalin.LANLEVO.PRD.Basics.BaseResources.DataModels;
 using Oracle.DataAccess.Client;
-using Brisalin.LANLEVO.PRD.WCF.DataModels.SearchModel;
 using Brisalin.LANLEVO.PRD.Service.CommonModuleLogic;
-using Brisalin.LANLEVO.PRD.WCF.DataModels.SearchModel.SearchTime_SearchContent;
-using Brisalin.LANLEVO.PRD.WCF.DataModels.SearchModel.SearchTime_SearchState;
-using Brisalin.LANLEVO.PRD.WCF.DataModels.Analysis;
 namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
 {
     /// <summary>

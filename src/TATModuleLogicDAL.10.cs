@@ -6,12 +6,12 @@ using Brisalin.LANLEVO.PRD.Basics.BaseResources;
 using Brisalin.LANLEVO.PRD.Basics.DataAccess;
 using Brisalin.LANLEVO.PRD.Service.CommonModuleLogic;
 using Oracle.DataAccess.Client;
-using Common = Brisalin.LANLEVO.PRD.Basics.BaseResources.Constant;
+using Constant = Brisalin.LANLEVO.PRD.Basics.BaseResources.Constant;
 
 
 namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
 {
-    public class TATModuleLogicDAL
+    public partial class TATModuleLogicDAL
     {
         /// <summary>
         /// 出勤考核设置细节

@@ -11,7 +11,7 @@ using Brisalin.LANLEVO.PRD.WCF.DataModels;
 
 namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
 {
-    public class TATModuleLogicDAL
+    public partial class TATModuleLogicDAL
     {
         #region 基本工资策略
         /// <summary>

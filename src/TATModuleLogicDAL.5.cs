@@ -8,6 +8,7 @@ using System.Data;
 using Brisalin.LANLEVO.PRD.Service.DataModels;
 using Brisalin.LANLEVO.PRD.WCF.DataModels;
 using Brisalin.LANLEVO.PRD.Service.CommonModuleLogic;
+using Constant = Brisalin.LANLEVO.PRD.Basics.BaseResources.Constant;
 
 namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
 {

@@ -8,6 +8,7 @@ using System.Data.Common;
 using Brisalin.LANLEVO.PRD.Service.DataModels;
 using Brisalin.LANLEVO.PRD.Service.CommonModuleLogic;
 using Brisalin.LANLEVO.PRD.WCF.DataModels;
+using Constant = Brisalin.LANLEVO.PRD.Basics.BaseResources.Constant;
 
 namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
 {
@@ -16,7 +17,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
     /// method opens its own Oracle transaction, reports through ServiceResultEntity, and never lets
     /// an exception escape.
     /// </summary>
-    public class TATModuleLogicDAL
+    public partial class TATModuleLogicDAL
     {
         #region 考核指标详细
         /// <summary>

@@ -8,6 +8,7 @@ using Brisalin.LANLEVO.PRD.Basics.DataAccess;
 using Brisalin.LANLEVO.PRD.Service.DataModels;
 using Brisalin.LANLEVO.PRD.WCF.DataModels;
 using Oracle.DataAccess.Client;
+using Constant = Brisalin.LANLEVO.PRD.Basics.BaseResources.Constant;
 
 namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
 {

@@ -6,6 +6,7 @@ using Brisalin.LANLEVO.PRD.Basics.DataAccess;
 using Brisalin.LANLEVO.PRD.Basics.BaseResources;
 using Brisalin.LANLEVO.PRD.Service.CommonModuleLogic;
 using Brisalin.LANLEVO.PRD.WCF.DataModels;
+using Constant = Brisalin.LANLEVO.PRD.Basics.BaseResources.Constant;
 
 namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic 
 {
@@ -265,6 +266,9 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                     count = ValidationDefectFine(tr, dfEntity, userInfo);
                     if (count != 0)
                     {
+                        tr.Rollback();
+                        tr.Disconnect();
+
                         serviceResult.Status = Constant.ServiceResultStatus.Warning;
                         // OtherStatus carries the raw validation code (-999 or -998) so the client
                         // can tell the two warnings apart.
