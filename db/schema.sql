@@ -190,3 +190,33 @@ begin
            and tat_like(Remarks, In_Remarks) and tat_is(AuditStatus, In_AuditStatus)
          order by DefectFineID;
 end $$;
+
+create function PRO_PM_GetBasicSalary(In_BasicSalaryID integer, In_AccountID integer, In_BasicSalaryName text,
+    In_SalaryType integer, In_BeginAccountMonthS timestamp, In_BeginAccountMonthE timestamp,
+    In_EndAccountMonthS timestamp, In_EndAccountMonthE timestamp,
+    In_Remarks text, In_AuditStatus integer, Out_Result out refcursor) language plpgsql as $$
+begin
+    open Out_Result for
+        select * from TP_TAT_BasicSalary
+         where AccountID = In_AccountID and tat_is(BasicSalaryID, nullif(In_BasicSalaryID, 0))
+           and tat_like(BasicSalaryName, In_BasicSalaryName) and tat_is(SalaryType, In_SalaryType)
+           and tat_within(BeginAccountMonth, In_BeginAccountMonthS, In_BeginAccountMonthE)
+           and tat_within(EndAccountMonth, In_EndAccountMonthS, In_EndAccountMonthE)
+           and tat_like(Remarks, In_Remarks) and tat_is(AuditStatus, In_AuditStatus)
+         order by BasicSalaryID;
+end $$;
+
+create function PRO_PM_GetWages(In_WagesID integer, In_AccountID integer, In_WagesName text,
+    In_SalaryType integer, In_BeginAccountMonthS timestamp, In_BeginAccountMonthE timestamp,
+    In_EndAccountMonthS timestamp, In_EndAccountMonthE timestamp,
+    In_Remarks text, In_AuditStatus integer, Out_Result out refcursor) language plpgsql as $$
+begin
+    open Out_Result for
+        select * from TP_TAT_Wages
+         where AccountID = In_AccountID and tat_is(WagesID, nullif(In_WagesID, 0))
+           and tat_like(WagesName, In_WagesName) and tat_is(SalaryType, In_SalaryType)
+           and tat_within(BeginAccountMonth, In_BeginAccountMonthS, In_BeginAccountMonthE)
+           and tat_within(EndAccountMonth, In_EndAccountMonthS, In_EndAccountMonthE)
+           and tat_like(Remarks, In_Remarks) and tat_is(AuditStatus, In_AuditStatus)
+         order by WagesID;
+end $$;

@@ -252,6 +252,9 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                     result = ValidationWages(oracleTrConn, wagesEntity, userInfo);
                     if (result != 0)
                     {
+                        oracleTrConn.Rollback();
+                        oracleTrConn.Disconnect();
+
                         serviceResult.Status = ServiceResultStatus.Validate;
                         serviceResult.OtherStatus = result;
                         if (result == -999)
@@ -621,14 +624,14 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                     oracleTrConn.Rollback();
                     oracleTrConn.Disconnect();
                     serviceResult.Status = ServiceResultStatus.SaveErrWithAlert;
-                    serviceResult.Message = string.Format(Messages.MSG_CMN_W001, "缺陷扣罚策略", "新建");
+                    serviceResult.Message = string.Format(Messages.MSG_CMN_W001, "工价策略明细", "新建");
                 }
                 else
                 {
                     oracleTrConn.Commit();
                     oracleTrConn.Disconnect();
                     serviceResult.Status = ServiceResultStatus.Success;
-                    serviceResult.Message = string.Format(Messages.MSG_CMN_I001, "缺陷扣罚策略", "新建");
+                    serviceResult.Message = string.Format(Messages.MSG_CMN_I001, "工价策略明细", "新建");
                 }
 
                 return serviceResult;

@@ -124,14 +124,14 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                     trConn.Rollback();
                     trConn.Disconnect();
                     SeResult.Status = ServiceResultStatus.Warning;
-                    SeResult.Message = string.Format(Messages.MSG_CMN_W001, "缺陷扣罚策略", "新建");
+                    SeResult.Message = string.Format(Messages.MSG_CMN_W001, "产品工价明细", "新建");
                     return SeResult;
                 }
 
                 trConn.Commit();
                 trConn.Disconnect();
                 SeResult.Status = ServiceResultStatus.Success;
-                SeResult.Message = string.Format(Messages.MSG_CMN_I001, "缺陷扣罚策略", "新建");
+                SeResult.Message = string.Format(Messages.MSG_CMN_I001, "产品工价明细", "新建");
                 return SeResult;
             }
             catch (Exception ex)
@@ -511,6 +511,9 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                     // tell -999 from -998 without parsing the message.
                     if (iCmdExec != 0)
                     {
+                        trConn.Rollback();
+                        trConn.Disconnect();
+
                         SeResult.Status = ServiceResultStatus.Validataion;
                         SeResult.OtherStatus = iCmdExec;
                         if (iCmdExec == -999)
