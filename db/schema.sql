@@ -220,3 +220,18 @@ begin
            and tat_like(Remarks, In_Remarks) and tat_is(AuditStatus, In_AuditStatus)
          order by WagesID;
 end $$;
+
+create function PRO_PM_GetAttendance(In_AttendanceID integer, In_AccountID integer, In_AttendanceName text,
+    In_BeginAccountMonthS timestamp, In_BeginAccountMonthE timestamp,
+    In_EndAccountMonthS timestamp, In_EndAccountMonthE timestamp,
+    In_Remarks text, In_AuditStatus integer, Out_Result out refcursor) language plpgsql as $$
+begin
+    open Out_Result for
+        select * from TP_TAT_Attendance
+         where AccountID = In_AccountID and tat_is(AttendanceID, nullif(In_AttendanceID, 0))
+           and tat_like(AttendanceName, In_AttendanceName)
+           and tat_within(BeginAccountMonth, In_BeginAccountMonthS, In_BeginAccountMonthE)
+           and tat_within(EndAccountMonth, In_EndAccountMonthS, In_EndAccountMonthE)
+           and tat_like(Remarks, In_Remarks) and tat_is(AuditStatus, In_AuditStatus)
+         order by AttendanceID;
+end $$;

@@ -408,7 +408,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                         OracleParameter[] oracleParameters = new OracleParameter[] 
                         {
                             new OracleParameter(":UpdateUserID",OracleDbType.Int32,userInfo.UserID,ParameterDirection.Input),
-                            new OracleParameter(":WagesID",OracleDbType.Int32,AttendanceID,ParameterDirection.Input),
+                            new OracleParameter(":AttendanceID",OracleDbType.Int32,AttendanceID,ParameterDirection.Input),
                             new OracleParameter(":JobsID",OracleDbType.Int32,dr["JobsId"],ParameterDirection.Input)
                         };
                         result = result + oracleTrConn.ExecuteNonQuery(sbSql.ToString(), oracleParameters);

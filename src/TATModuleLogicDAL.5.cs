@@ -43,6 +43,9 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                     // from -998 without parsing the message.
                     if (otherResult != 0)
                     {
+                        trConn.Rollback();
+                        trConn.Disconnect();
+
                         //返回判断结果
                         rstEntity.Status = Constant.ServiceResultStatus.FurtherInformation;
                         rstEntity.OtherStatus = otherResult;
