@@ -235,3 +235,80 @@ begin
            and tat_like(Remarks, In_Remarks) and tat_is(AuditStatus, In_AuditStatus)
          order by AttendanceID;
 end $$;
+
+-- The quality, progress and administration lists take their month bounds as text, cast to timestamp.
+create function PRO_TAT_GetQualityData(in_qualityId integer, in_qualityName text, in_remarks text,
+    in_salaryType integer, in_auditStatus integer, in_beginAccountMonthStart text, in_beginAccountMonthEnd text,
+    in_endAccountMonthStart text, in_endAccountMonthEnd text, In_AccountID integer, Out_Result out refcursor)
+    language plpgsql as $$
+begin
+    open Out_Result for
+        select * from TP_TAT_Quality
+         where AccountID = In_AccountID and tat_is(QualityID, nullif(in_qualityId, 0))
+           and tat_like(QualityName, in_qualityName) and tat_like(Remarks, in_remarks)
+           and tat_is(SalaryType, in_salaryType) and tat_is(AuditStatus, in_auditStatus)
+           and tat_within(BeginAccountMonth, in_beginAccountMonthStart::timestamp, in_beginAccountMonthEnd::timestamp)
+           and tat_within(EndAccountMonth, in_endAccountMonthStart::timestamp, in_endAccountMonthEnd::timestamp)
+         order by QualityID;
+end $$;
+
+create function PRO_TAT_GetQualityDetailById(in_qualityId integer, out_resultDetail out refcursor,
+    out_resultGoods out refcursor) language plpgsql as $$
+begin
+    open out_resultDetail for
+        select detail.*, jobs.JobsCode, jobs.JobsName from TP_TAT_QualityDetail detail
+         inner join TP_MST_JOBS jobs on detail.JobsID = jobs.JobsID
+         where detail.QualityID = in_qualityId order by detail.JobsID;
+    open out_resultGoods for
+        select detail.*, goods.GoodsCode, goods.GoodsName from TP_TAT_QualityGoodsDetail detail
+         inner join TP_MST_GOODS goods on detail.GoodsID = goods.GoodsID
+         where detail.QualityID = in_qualityId order by detail.JobsID, detail.GoodsID;
+end $$;
+
+create function PRO_TAT_GetProgressData(in_progressId integer, in_progressName text, in_remarks text,
+    in_salaryType integer, in_auditStatus integer, in_beginAccountMonthStart text, in_beginAccountMonthEnd text,
+    in_endAccountMonthStart text, in_endAccountMonthEnd text, In_AccountID integer, Out_Result out refcursor)
+    language plpgsql as $$
+begin
+    open Out_Result for
+        select * from TP_TAT_Progress
+         where AccountID = In_AccountID and tat_is(ProgressID, nullif(in_progressId, 0))
+           and tat_like(ProgressName, in_progressName) and tat_like(Remarks, in_remarks)
+           and tat_is(SalaryType, in_salaryType) and tat_is(AuditStatus, in_auditStatus)
+           and tat_within(BeginAccountMonth, in_beginAccountMonthStart::timestamp, in_beginAccountMonthEnd::timestamp)
+           and tat_within(EndAccountMonth, in_endAccountMonthStart::timestamp, in_endAccountMonthEnd::timestamp)
+         order by ProgressID;
+end $$;
+
+create function PRO_TAT_GetProgressDetailById(in_progressID integer, Out_Result out refcursor) language plpgsql as $$
+begin
+    open Out_Result for
+        select detail.*, jobs.JobsCode, jobs.JobsName from TP_TAT_ProgressDetail detail
+         inner join TP_MST_JOBS jobs on detail.JobsID = jobs.JobsID
+         where detail.ProgressID = in_progressID order by detail.JobsID;
+end $$;
+
+create function PRO_TAT_GetAdministrationData(in_administrationID integer, in_administrationName text,
+    in_remarks text, in_salaryType integer, in_administrationType integer, in_auditStatus integer,
+    in_beginAccountMonthStart text, in_beginAccountMonthEnd text, in_endAccountMonthStart text,
+    in_endAccountMonthEnd text, in_accountID integer, out_result out refcursor) language plpgsql as $$
+begin
+    open out_result for
+        select * from TP_TAT_Administration
+         where AccountID = in_accountID and tat_is(AdministrationID, nullif(in_administrationID, 0))
+           and tat_like(AdministrationName, in_administrationName) and tat_like(Remarks, in_remarks)
+           and tat_is(SalaryType, in_salaryType) and tat_is(AdministrationType, in_administrationType)
+           and tat_is(AuditStatus, in_auditStatus)
+           and tat_within(BeginAccountMonth, in_beginAccountMonthStart::timestamp, in_beginAccountMonthEnd::timestamp)
+           and tat_within(EndAccountMonth, in_endAccountMonthStart::timestamp, in_endAccountMonthEnd::timestamp)
+         order by AdministrationID;
+end $$;
+
+create function PRO_TAT_GetAdminDetailById(in_administrationID integer, out_resultDetail out refcursor)
+    language plpgsql as $$
+begin
+    open out_resultDetail for
+        select detail.*, jobs.JobsCode, jobs.JobsName from TP_TAT_AdminDetail detail
+         inner join TP_MST_JOBS jobs on detail.JobsID = jobs.JobsID
+         where detail.AdministrationID = in_administrationID order by detail.JobsID;
+end $$;

@@ -455,6 +455,9 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                     // to branch on.
                     if (otherResult != 0)
                     {
+                        trConn.Rollback();
+                        trConn.Disconnect();
+
                         //返回判断结果
                         rstEntity.Status = Constant.ServiceResultStatus.FurtherInformation;
                         rstEntity.OtherStatus = otherResult;

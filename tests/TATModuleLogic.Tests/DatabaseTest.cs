@@ -42,6 +42,17 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic.Tests
             return Assert.Single(table.Rows.Cast<DataRow>());
         }
 
+        protected static DataRow AddRow(DataTable table, params (string column, object value)[] values)
+        {
+            DataRow row = table.NewRow();
+            foreach ((string column, object value) in values)
+            {
+                row[column] = value;
+            }
+            table.Rows.Add(row);
+            return row;
+        }
+
         public void Dispose()
         {
             Scalar(@"do $$ declare t text; begin
