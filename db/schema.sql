@@ -312,3 +312,18 @@ begin
          inner join TP_MST_JOBS jobs on detail.JobsID = jobs.JobsID
          where detail.AdministrationID = in_administrationID order by detail.JobsID;
 end $$;
+
+create function PRO_PM_GetManagerSalary(In_ManagerSalaryID integer, In_AccountID integer, In_ManagerSalaryName text,
+    In_BeginAccountMonthS timestamp, In_BeginAccountMonthE timestamp,
+    In_EndAccountMonthS timestamp, In_EndAccountMonthE timestamp,
+    In_Remarks text, In_AuditStatus integer, Out_Result out refcursor) language plpgsql as $$
+begin
+    open Out_Result for
+        select * from TP_TAT_ManagerSalary
+         where AccountID = In_AccountID and tat_is(ManagerSalaryID, nullif(In_ManagerSalaryID, 0))
+           and tat_like(ManagerSalaryName, In_ManagerSalaryName)
+           and tat_within(BeginAccountMonth, In_BeginAccountMonthS, In_BeginAccountMonthE)
+           and tat_within(EndAccountMonth, In_EndAccountMonthS, In_EndAccountMonthE)
+           and tat_like(Remarks, In_Remarks) and tat_is(AuditStatus, In_AuditStatus)
+         order by ManagerSalaryID;
+end $$;

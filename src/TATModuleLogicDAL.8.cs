@@ -200,7 +200,12 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                 if (msEntity.CopyId == 0)
                 {
                     //编辑管理岗位工资数据
-                    EditManagers(ManagerSalaryId, dsDetail, userInfo, trConn);
+                    ServiceResultEntity managers = EditManagers(ManagerSalaryId, dsDetail, userInfo, trConn);
+                    // A refused manager has already rolled back and closed this transaction.
+                    if (managers.Status == ServiceResultStatus.VALIDATIONFAILED)
+                    {
+                        return managers;
+                    }
                 }
                 else
                 {                    
@@ -335,7 +340,12 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                 iRslt = trConn.ExecuteNonQuery(sbSql.ToString(), oraParam);
 
                 //编辑管理岗位工资数据
-                EditManagers(System.Convert.ToInt32(msEntity.ManagerSalaryID), dsDetail, userInfo, trConn);
+                ServiceResultEntity managers = EditManagers(System.Convert.ToInt32(msEntity.ManagerSalaryID), dsDetail, userInfo, trConn);
+                // A refused manager has already rolled back and closed this transaction.
+                if (managers.Status == ServiceResultStatus.VALIDATIONFAILED)
+                {
+                    return managers;
+                }
                 
                 if (iRslt == 0)
                 {
