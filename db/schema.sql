@@ -327,3 +327,92 @@ begin
            and tat_like(Remarks, In_Remarks) and tat_is(AuditStatus, In_AuditStatus)
          order by ManagerSalaryID;
 end $$;
+
+-- A policy is in force at a time when it is approved, active, begun on or before that time and not
+-- ended before it.
+create function tat_in_force(audit integer, flag integer, begins timestamp, ends timestamp, at timestamp)
+    returns boolean language sql immutable as $$
+    select audit = 1 and flag = 1 and begins <= at and (ends is null or ends >= at) $$;
+
+-- The policies of the caller's account in force at In_SalaryTimeS, with the detail rows a payroll run
+-- computes a salary from, one row per detail:
+--   Out_BasicSalary     basic salary, subsidy and minimum salary per job
+--   Out_Attendance      attendance rules per job, one row per absence-fine band (none: NULL band)
+--   Out_WagesS          piece-rate price type and prices per job
+--   Out_WagesE          piece-rate wages per job and goods
+--   Out_DefectFine      defect fine per job and goods
+--   Out_Administration  administration base amount per job
+--   Out_Progress        progress base amount per job
+--   Out_Managers        team-leader share per manager, one row per group member (none: NULL member)
+create function PRO_TAT_GetAllUseStrategy(In_SalaryTimeS timestamp, In_AccountID integer,
+    Out_BasicSalary out refcursor, Out_Attendance out refcursor, Out_WagesS out refcursor, Out_WagesE out refcursor,
+    Out_DefectFine out refcursor, Out_Administration out refcursor, Out_Progress out refcursor,
+    Out_Managers out refcursor) language plpgsql as $$
+begin
+    open Out_BasicSalary for
+        select h.BasicSalaryID, h.BasicSalaryName, h.SalaryType, h.BeginAccountMonth,
+               d.JobsID, d.BasicSalary, d.Subsidy, d.MinimumSalary
+          from TP_TAT_BasicSalary h
+         inner join TP_TAT_BasicSalaryDetail d on d.BasicSalaryID = h.BasicSalaryID and d.ValueFlag = 1
+         where h.AccountID = In_AccountID
+           and tat_in_force(h.AuditStatus, h.ValueFlag, h.BeginAccountMonth, h.EndAccountMonth, In_SalaryTimeS)
+         order by h.BasicSalaryID, d.JobsID;
+    open Out_Attendance for
+        select h.AttendanceID, h.AttendanceName, h.BeginAccountMonth, d.JobsID, d.RestmMode,
+               d.Monday, d.Tuesday, d.Wednesday, d.Thursday, d.Friday, d.Saturday, d.Sunday, d.RestDays,
+               d.PunishMode, f.FinesRulesID, f.BeginAbsentDays, f.EndAbsentDays, f.PunishAmount
+          from TP_TAT_Attendance h
+         inner join TP_TAT_AttendanceDetail d on d.AttendanceID = h.AttendanceID and d.ValueFlag = 1
+          left join TP_TAT_AttFinesRules f on f.AttendanceID = d.AttendanceID and f.JobsID = d.JobsID
+         where h.AccountID = In_AccountID
+           and tat_in_force(h.AuditStatus, h.ValueFlag, h.BeginAccountMonth, h.EndAccountMonth, In_SalaryTimeS)
+         order by h.AttendanceID, d.JobsID, f.BeginAbsentDays;
+    open Out_WagesS for
+        select h.WagesID, h.WagesName, h.SalaryType, h.BeginAccountMonth, d.JobsID, d.PriceType,
+               d.Weight, d.WeightPricing, d.KilnCarNum, d.CarPricing
+          from TP_TAT_Wages h
+         inner join TP_TAT_WagesDetail d on d.WagesID = h.WagesID and d.ValueFlag = 1
+         where h.AccountID = In_AccountID
+           and tat_in_force(h.AuditStatus, h.ValueFlag, h.BeginAccountMonth, h.EndAccountMonth, In_SalaryTimeS)
+         order by h.WagesID, d.JobsID;
+    open Out_WagesE for
+        select h.WagesID, h.WagesName, h.SalaryType, h.BeginAccountMonth, g.JobsID, g.GoodsID,
+               g.PieceNum, g.Wages, g.PublicWages
+          from TP_TAT_Wages h
+         inner join TP_TAT_WagesGoodsDetail g on g.WagesID = h.WagesID and g.ValueFlag = 1
+         where h.AccountID = In_AccountID
+           and tat_in_force(h.AuditStatus, h.ValueFlag, h.BeginAccountMonth, h.EndAccountMonth, In_SalaryTimeS)
+         order by h.WagesID, g.JobsID, g.GoodsID;
+    open Out_DefectFine for
+        select h.DefectFineID, h.DefectFineName, h.SalaryType, h.DefectFine, h.FineType, h.Coefficient,
+               h.BeginAccountMonth, d.JobsID, d.GoodsID, d.FineAmount
+          from TP_TAT_DefectFine h
+         inner join TP_TAT_DefectFineDetail d on d.DefectFineID = h.DefectFineID and d.ValueFlag = 1
+         where h.AccountID = In_AccountID
+           and tat_in_force(h.AuditStatus, h.ValueFlag, h.BeginAccountMonth, h.EndAccountMonth, In_SalaryTimeS)
+         order by h.DefectFineID, d.JobsID, d.GoodsID;
+    open Out_Administration for
+        select h.AdministrationID, h.AdministrationName, h.SalaryType, h.AdministrationType,
+               h.BeginAccountMonth, d.JobsID, d.BaseAmount, d.IsEnd
+          from TP_TAT_Administration h
+         inner join TP_TAT_AdminDetail d on d.AdministrationID = h.AdministrationID
+         where h.AccountID = In_AccountID
+           and tat_in_force(h.AuditStatus, h.ValueFlag, h.BeginAccountMonth, h.EndAccountMonth, In_SalaryTimeS)
+         order by h.AdministrationID, d.JobsID;
+    open Out_Progress for
+        select h.ProgressID, h.ProgressName, h.SalaryType, h.BeginAccountMonth, d.JobsID, d.BaseAmount, d.IsEnd
+          from TP_TAT_Progress h
+         inner join TP_TAT_ProgressDetail d on d.ProgressID = h.ProgressID
+         where h.AccountID = In_AccountID
+           and tat_in_force(h.AuditStatus, h.ValueFlag, h.BeginAccountMonth, h.EndAccountMonth, In_SalaryTimeS)
+         order by h.ProgressID, d.JobsID;
+    open Out_Managers for
+        select h.ManagerSalaryID, h.ManagerSalaryName, h.BeginAccountMonth, m.ManagersID, m.Manager,
+               m.SalaryType, m.SalaryPercent, b.Member
+          from TP_TAT_ManagerSalary h
+         inner join TP_TAT_Managers m on m.ManagerSalaryID = h.ManagerSalaryID and m.ValueFlag = 1
+          left join TP_TAT_Members b on b.ManagersID = m.ManagersID and b.ValueFlag = 1
+         where h.AccountID = In_AccountID
+           and tat_in_force(h.AuditStatus, h.ValueFlag, h.BeginAccountMonth, h.EndAccountMonth, In_SalaryTimeS)
+         order by h.ManagerSalaryID, m.ManagersID, b.Member;
+end $$;

@@ -9,7 +9,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic.Tests
     public class AdministrationTests : DatabaseTest
     {
         /// <summary>Adds a policy and reads it back from the list, with its id and OPTimeStamp.</summary>
-        private static AdministrationEntity Add(string name, DateTime month, int type = 1, int copyId = 0)
+        internal static AdministrationEntity Add(string name, DateTime month, int type = 1, int copyId = 0)
         {
             AdministrationEntity policy = new AdministrationEntity
             {
@@ -37,7 +37,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic.Tests
             return TATModuleLogic.GetAdminDetailEntityById(id).Data.Tables[0];
         }
 
-        private static void AddDetails(int id, params int[] jobs)
+        internal static void AddDetails(int id, params int[] jobs)
         {
             DataTable details = Details(id);
             foreach (int job in jobs)

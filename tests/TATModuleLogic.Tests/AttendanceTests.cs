@@ -10,7 +10,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic.Tests
     public class AttendanceTests : DatabaseTest
     {
         /// <summary>An empty job table, as GetAttendanceEntityById gives it for a new policy.</summary>
-        private static DataSet NewJobs(params int[] jobs)
+        internal static DataSet NewJobs(params int[] jobs)
         {
             DataSet jobRows = TATModuleLogic.GetAttendanceEntityById(0, User).Data;
             foreach (int job in jobs)
@@ -23,7 +23,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic.Tests
         }
 
         /// <summary>Adds a policy and reads it back from the list, with its id and OPTimeStamp.</summary>
-        private static AttendanceEntity Add(string name, DateTime month, DataSet jobs, int copyId = 0)
+        internal static AttendanceEntity Add(string name, DateTime month, DataSet jobs, int copyId = 0)
         {
             AttendanceEntity policy = new AttendanceEntity
             {
@@ -52,7 +52,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic.Tests
         }
 
         /// <summary>The rest and punish settings of one job, read with GetAttendanceDetail.</summary>
-        private static AttendanceDetailEntity Settings(int id, int job)
+        internal static AttendanceDetailEntity Settings(int id, int job)
         {
             ServiceResultEntity result = TATModuleLogic.GetAttendanceDetail(new AttendanceDetailEntity { AttendanceID = id, JobsID = job }, User);
             DataRow row = Single(result.Data.Tables[0]);
@@ -81,7 +81,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic.Tests
         }
 
         /// <summary>Sets a job's rules: rest on Sundays, 1.5 rest days, and two absence-fine bands.</summary>
-        private static ServiceResultEntity SetRules(AttendanceDetailEntity settings)
+        internal static ServiceResultEntity SetRules(AttendanceDetailEntity settings)
         {
             settings.RestmMode = 1;
             settings.Sunday = 1;

@@ -9,7 +9,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic.Tests
     public class BasicSalaryTests : DatabaseTest
     {
         /// <summary>Adds a policy and reads it back from the list, with its id and OPTimeStamp.</summary>
-        private static BasicSalaryEntity Add(string name, DateTime month, int copyId = 0)
+        internal static BasicSalaryEntity Add(string name, DateTime month, int copyId = 0)
         {
             BasicSalaryEntity policy = new BasicSalaryEntity
             {
@@ -38,7 +38,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic.Tests
             return result.Data.Tables[0];
         }
 
-        private static void AddDetails(int id, params decimal[] salaries)
+        internal static void AddDetails(int id, params decimal[] salaries)
         {
             DataSet details = Details(id).DataSet;
             for (int job = 1; job <= salaries.Length; job++)

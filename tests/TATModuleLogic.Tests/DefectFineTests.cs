@@ -9,7 +9,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic.Tests
     public class DefectFineTests : DatabaseTest
     {
         /// <summary>Adds a policy and reads it back from the list, with its id and OPTimeStamp.</summary>
-        private static DefectFineEntity Add(string name, DateTime month, int copyId = 0)
+        internal static DefectFineEntity Add(string name, DateTime month, int copyId = 0)
         {
             DefectFineEntity policy = new DefectFineEntity
             {
@@ -41,7 +41,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic.Tests
             return (DataSet)result.Result;
         }
 
-        private static void AddDetails(int id, params decimal[] fines)
+        internal static void AddDetails(int id, params decimal[] fines)
         {
             DataSet details = Details(id);
             for (int goods = 1; goods <= fines.Length; goods++)

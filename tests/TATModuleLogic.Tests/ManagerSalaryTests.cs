@@ -10,7 +10,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic.Tests
     public class ManagerSalaryTests : DatabaseTest
     {
         /// <summary>Manager rows as GetManagersById gives them, with the given staff added.</summary>
-        private static DataSet Managers(int id, params int[] staff)
+        internal static DataSet Managers(int id, params int[] staff)
         {
             DataSet managers = TATModuleLogic.GetManagersById(id).Data;
             foreach (int person in staff)
@@ -21,7 +21,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic.Tests
         }
 
         /// <summary>Adds a policy and reads it back from the list, with its id and OPTimeStamp.</summary>
-        private static ManagerSalaryEntity Add(string name, DateTime month, DataSet managers, int copyId = 0)
+        internal static ManagerSalaryEntity Add(string name, DateTime month, DataSet managers, int copyId = 0)
         {
             ManagerSalaryEntity policy = new ManagerSalaryEntity
             {
@@ -42,12 +42,12 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic.Tests
             };
         }
 
-        private static int ManagersID(int id, int staff)
+        internal static int ManagersID(int id, int staff)
         {
             return Convert.ToInt32(TATModuleLogic.GetManagersById(id).Data.Tables[0].Select("StaffID = " + staff)[0]["ManagersID"]);
         }
 
-        private static ServiceResultEntity AddMembers(int id, int managersID, params int[] staff)
+        internal static ServiceResultEntity AddMembers(int id, int managersID, params int[] staff)
         {
             DataTable members = TATModuleLogic.GetMembers(managersID).Data.Tables[0];
             foreach (int person in staff)

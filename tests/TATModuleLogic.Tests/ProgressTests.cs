@@ -9,7 +9,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic.Tests
     public class ProgressTests : DatabaseTest
     {
         /// <summary>Adds a policy and reads it back from the list, with its id and OPTimeStamp.</summary>
-        private static ProgressEntity Add(string name, DateTime month, int copyId = 0)
+        internal static ProgressEntity Add(string name, DateTime month, int copyId = 0)
         {
             ProgressEntity policy = new ProgressEntity
             {
@@ -36,7 +36,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic.Tests
             return TATModuleLogic.GetProgressDetailById(id).Data.Tables[0];
         }
 
-        private static void AddDetails(int id, params int[] jobs)
+        internal static void AddDetails(int id, params int[] jobs)
         {
             DataTable details = Details(id);
             foreach (int job in jobs)

@@ -9,7 +9,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic.Tests
     public class WagesTests : DatabaseTest
     {
         /// <summary>An empty job-price table, as GetWagesDetailById gives it for a new policy.</summary>
-        private static DataSet NewJobPrices(params (int job, int priceType, decimal count, decimal price)[] rows)
+        internal static DataSet NewJobPrices(params (int job, int priceType, decimal count, decimal price)[] rows)
         {
             DataSet prices = TATModuleLogic.GetWagesDetailById(0).Data;
             foreach ((int job, int priceType, decimal count, decimal price) in rows)
@@ -30,7 +30,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic.Tests
         }
 
         /// <summary>Adds a policy and reads it back from the list, with its id and OPTimeStamp.</summary>
-        private static WagesEntity Add(string name, DateTime month, DataSet prices, int copyId = 0)
+        internal static WagesEntity Add(string name, DateTime month, DataSet prices, int copyId = 0)
         {
             WagesEntity policy = new WagesEntity
             {
@@ -66,7 +66,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic.Tests
             return result.Data.Tables[0];
         }
 
-        private static ServiceResultEntity AddGoodsWages(int id, int job, params decimal[] wages)
+        internal static ServiceResultEntity AddGoodsWages(int id, int job, params decimal[] wages)
         {
             DataTable goodsWages = GoodsWages(id, job);
             for (int goods = 1; goods <= wages.Length; goods++)
