@@ -105,24 +105,11 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic.Tests
         [Fact]
         public void AuditRefusesAStartBeforeSettlementAndASecondPolicyOfTheSameKindTypeAndMonth()
         {
-            long open = OpenTransactions();
-            AdministrationEntity settled = Add("已结算月", new DateTime(2026, 11, 1));
-            settled.AuditStatus = 1;
-            ServiceResultEntity early = TATModuleLogicDAL.AuditAdministration(settled, User);
-            Assert.Equal(ServiceResultStatus.Warning, early.Status);
-            Assert.Equal(-999, early.OtherStatus);
+            AssertAuditRefusals((name, month) => Add(name, month), TATModuleLogicDAL.AuditAdministration);
 
-            AdministrationEntity first = Add("第一", Month, 1);
-            first.AuditStatus = 1;
-            Assert.Equal(ServiceResultStatus.Success, TATModuleLogicDAL.AuditAdministration(first, User).Status);
             AdministrationEntity otherType = Add("另一类", Month, 2);
             otherType.AuditStatus = 1;
             Assert.Equal(ServiceResultStatus.Success, TATModuleLogicDAL.AuditAdministration(otherType, User).Status);
-            AdministrationEntity second = Add("第二", Month, 1);
-            second.AuditStatus = 1;
-            ServiceResultEntity duplicate = TATModuleLogicDAL.AuditAdministration(second, User);
-            Assert.Equal(-998, duplicate.OtherStatus);
-            Assert.Equal(open, OpenTransactions());
         }
     }
 }

@@ -15,9 +15,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic.Tests
             DataSet jobRows = TATModuleLogic.GetAttendanceEntityById(0, User).Data;
             foreach (int job in jobs)
             {
-                DataRow row = jobRows.Tables[0].NewRow();
-                row["JobsId"] = job;
-                jobRows.Tables[0].Rows.Add(row);
+                AddRow(jobRows.Tables[0], ("JobsId", job));
             }
             return jobRows;
         }
@@ -73,11 +71,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic.Tests
 
         private static void AddBand(DataTable bands, decimal begin, decimal end, decimal amount)
         {
-            DataRow row = bands.NewRow();
-            row["BeginAbsentDays"] = begin;
-            row["EndAbsentDays"] = end;
-            row["PunishAmount"] = amount;
-            bands.Rows.Add(row);
+            AddRow(bands, ("BeginAbsentDays", begin), ("EndAbsentDays", end), ("PunishAmount", amount));
         }
 
         /// <summary>Sets a job's rules: rest on Sundays, 1.5 rest days, and two absence-fine bands.</summary>
@@ -191,22 +185,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic.Tests
         [Fact]
         public void AuditRefusesAStartBeforeSettlementAndASecondPolicyOfTheSameMonth()
         {
-            long open = OpenTransactions();
-            AttendanceEntity settled = Add("已结算月", new DateTime(2026, 11, 1), NewJobs());
-            settled.AuditStatus = 1;
-            ServiceResultEntity early = TATModuleLogicDAL.AuditAttendance(settled, User);
-            Assert.Equal(ServiceResultStatus.Warning, early.Status);
-            Assert.Equal(-999, early.OtherStatus);
-            Assert.Equal(open, OpenTransactions());
-
-            AttendanceEntity first = Add("第一", Month, NewJobs());
-            first.AuditStatus = 1;
-            Assert.Equal(ServiceResultStatus.Success, TATModuleLogicDAL.AuditAttendance(first, User).Status);
-            AttendanceEntity second = Add("第二", Month, NewJobs());
-            second.AuditStatus = 1;
-            ServiceResultEntity duplicate = TATModuleLogicDAL.AuditAttendance(second, User);
-            Assert.Equal(-998, duplicate.OtherStatus);
-            Assert.Equal(open, OpenTransactions());
+            AssertAuditRefusals((name, month) => Add(name, month, NewJobs()), TATModuleLogicDAL.AuditAttendance);
         }
 
         [Fact]

@@ -43,12 +43,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic.Tests
             DataSet details = Details(id).DataSet;
             for (int job = 1; job <= salaries.Length; job++)
             {
-                DataRow row = details.Tables[0].NewRow();
-                row["JobsId"] = job;
-                row["BasicSalary"] = salaries[job - 1];
-                row["Subsidy"] = 100m;
-                row["MinimumSalary"] = 2000m;
-                details.Tables[0].Rows.Add(row);
+                AddRow(details.Tables[0], ("JobsId", job), ("BasicSalary", salaries[job - 1]), ("Subsidy", 100m), ("MinimumSalary", 2000m));
             }
             Assert.Equal(ServiceResultStatus.Success, TATModuleLogicDAL.EditBasicSalaryDetail(id, details, User, null).Status);
         }
@@ -113,23 +108,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic.Tests
         [Fact]
         public void AuditRefusesAStartBeforeSettlementAndASecondPolicyOfTheSameKindAndMonth()
         {
-            long open = OpenTransactions();
-            BasicSalaryEntity settled = Add("已结算月", new DateTime(2026, 10, 1));
-            settled.AuditStatus = 1;
-            ServiceResultEntity early = TATModuleLogicDAL.AuditBasicSalary(settled, User);
-            Assert.Equal(ServiceResultStatus.Warning, early.Status);
-            Assert.Equal(-999, early.OtherStatus);
-            Assert.Equal(open, OpenTransactions());
-
-            BasicSalaryEntity first = Add("第一", Month);
-            first.AuditStatus = 1;
-            Assert.Equal(ServiceResultStatus.Success, TATModuleLogicDAL.AuditBasicSalary(first, User).Status);
-            BasicSalaryEntity second = Add("第二", Month);
-            second.AuditStatus = 1;
-            ServiceResultEntity duplicate = TATModuleLogicDAL.AuditBasicSalary(second, User);
-            Assert.Equal(-998, duplicate.OtherStatus);
-            Assert.Equal("已存在相同开始日期的该类型策略!", duplicate.Message);
-            Assert.Equal(open, OpenTransactions());
+            AssertAuditRefusals((name, month) => Add(name, month), TATModuleLogicDAL.AuditBasicSalary);
         }
     }
 }

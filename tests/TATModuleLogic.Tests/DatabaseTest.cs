@@ -1,8 +1,10 @@
 using System;
 using System.Data;
 using System.Linq;
+using Brisalin.LANLEVO.PRD.Basics.BaseResources.Constant;
 using Brisalin.LANLEVO.PRD.Basics.DataAccess;
 using Brisalin.LANLEVO.PRD.Service.DataModels;
+using Brisalin.LANLEVO.PRD.WCF.DataModels;
 using Npgsql;
 using Xunit;
 
@@ -35,6 +37,34 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic.Tests
         protected static long OpenTransactions()
         {
             return (long)Scalar("select count(*) from pg_stat_activity where datname = current_database() and state like 'idle in transaction%'");
+        }
+
+        /// <summary>
+        /// Approving a policy that starts in the settlement month (2026-11) is refused with -999, and
+        /// approving a second policy of an approved one's kind and month with -998. Neither refusal
+        /// leaves its transaction open.
+        /// </summary>
+        protected static void AssertAuditRefusals<T>(Func<string, DateTime, T> add, Func<T, SUserInfo, ServiceResultEntity> audit)
+            where T : StrategyEntity
+        {
+            long open = OpenTransactions();
+            T settled = add("已结算月", new DateTime(2026, 11, 1));
+            settled.AuditStatus = 1;
+            ServiceResultEntity early = audit(settled, User);
+            Assert.Equal(ServiceResultStatus.Warning, early.Status);
+            Assert.Equal(-999, early.OtherStatus);
+            Assert.Equal("策略开始月不能小于系统结算月!", early.Message);
+
+            T first = add("第一", Month);
+            first.AuditStatus = 1;
+            Assert.Equal(ServiceResultStatus.Success, audit(first, User).Status);
+            T second = add("第二", Month);
+            second.AuditStatus = 1;
+            ServiceResultEntity duplicate = audit(second, User);
+            Assert.Equal(ServiceResultStatus.Warning, duplicate.Status);
+            Assert.Equal(-998, duplicate.OtherStatus);
+            Assert.Equal("已存在相同开始日期的该类型策略!", duplicate.Message);
+            Assert.Equal(open, OpenTransactions());
         }
 
         protected static DataRow Single(DataTable table)

@@ -119,24 +119,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic.Tests
         [Fact]
         public void AuditRefusesAStartBeforeSettlementAndASecondPolicyOfTheSameKindAndMonth()
         {
-            long open = OpenTransactions();
-            DefectFineEntity settled = Add("已结算月", new DateTime(2026, 11, 1));
-            settled.AuditStatus = 1;
-            ServiceResultEntity early = TATModuleLogicDAL.AuditDefectFine(settled, User);
-            Assert.Equal(ServiceResultStatus.Warning, early.Status);
-            Assert.Equal(-999, early.OtherStatus);
-            Assert.Equal(open, OpenTransactions());
-
-            DefectFineEntity first = Add("第一", Month);
-            first.AuditStatus = 1;
-            Assert.Equal(ServiceResultStatus.Success, TATModuleLogicDAL.AuditDefectFine(first, User).Status);
-            DefectFineEntity second = Add("第二", Month);
-            second.AuditStatus = 1;
-            ServiceResultEntity duplicate = TATModuleLogicDAL.AuditDefectFine(second, User);
-            Assert.Equal(ServiceResultStatus.Warning, duplicate.Status);
-            Assert.Equal(-998, duplicate.OtherStatus);
-            Assert.Equal(open, OpenTransactions());
-            Assert.Equal(0, Read("第二").AuditStatus);
+            AssertAuditRefusals((name, month) => Add(name, month), TATModuleLogicDAL.AuditDefectFine);
         }
 
         [Fact]

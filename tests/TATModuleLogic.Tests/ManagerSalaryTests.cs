@@ -133,21 +133,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic.Tests
         [Fact]
         public void AuditRefusesAStartBeforeSettlementAndASecondPolicyOfTheSameMonth()
         {
-            long open = OpenTransactions();
-            ManagerSalaryEntity settled = Add("已结算月", new DateTime(2026, 11, 1), Managers(0));
-            settled.AuditStatus = 1;
-            ServiceResultEntity early = TATModuleLogicDAL.AuditManagerSalary(settled, User);
-            Assert.Equal(ServiceResultStatus.Warning, early.Status);
-            Assert.Equal(-999, early.OtherStatus);
-
-            ManagerSalaryEntity first = Add("第一", Month, Managers(0));
-            first.AuditStatus = 1;
-            Assert.Equal(ServiceResultStatus.Success, TATModuleLogicDAL.AuditManagerSalary(first, User).Status);
-            ManagerSalaryEntity second = Add("第二", Month, Managers(0));
-            second.AuditStatus = 1;
-            ServiceResultEntity duplicate = TATModuleLogicDAL.AuditManagerSalary(second, User);
-            Assert.Equal(-998, duplicate.OtherStatus);
-            Assert.Equal(open, OpenTransactions());
+            AssertAuditRefusals((name, month) => Add(name, month, Managers(0)), TATModuleLogicDAL.AuditManagerSalary);
         }
 
         [Fact]

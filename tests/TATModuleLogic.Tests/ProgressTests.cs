@@ -103,21 +103,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic.Tests
         [Fact]
         public void AuditRefusesAStartBeforeSettlementAndASecondPolicyOfTheSameKindAndMonth()
         {
-            long open = OpenTransactions();
-            ProgressEntity settled = Add("已结算月", new DateTime(2026, 11, 1));
-            settled.AuditStatus = 1;
-            ServiceResultEntity early = TATModuleLogicDAL.AuditProgress(settled, User);
-            Assert.Equal(ServiceResultStatus.Warning, early.Status);
-            Assert.Equal(-999, early.OtherStatus);
-
-            ProgressEntity first = Add("第一", Month);
-            first.AuditStatus = 1;
-            Assert.Equal(ServiceResultStatus.Success, TATModuleLogicDAL.AuditProgress(first, User).Status);
-            ProgressEntity second = Add("第二", Month);
-            second.AuditStatus = 1;
-            ServiceResultEntity duplicate = TATModuleLogicDAL.AuditProgress(second, User);
-            Assert.Equal(-998, duplicate.OtherStatus);
-            Assert.Equal(open, OpenTransactions());
+            AssertAuditRefusals((name, month) => Add(name, month), TATModuleLogicDAL.AuditProgress);
         }
     }
 }

@@ -122,22 +122,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic.Tests
         [Fact]
         public void AuditRefusesAStartBeforeSettlementAndASecondPolicyOfTheSameKindAndMonth()
         {
-            long open = OpenTransactions();
-            QualityEntity settled = Add("已结算月", new DateTime(2026, 11, 1));
-            settled.AuditStatus = 1;
-            ServiceResultEntity early = TATModuleLogicDAL.AuditQuality(settled, User);
-            Assert.Equal(ServiceResultStatus.Warning, early.Status);
-            Assert.Equal(-999, early.OtherStatus);
-            Assert.Equal(open, OpenTransactions());
-
-            QualityEntity first = Add("第一", Month);
-            first.AuditStatus = 1;
-            Assert.Equal(ServiceResultStatus.Success, TATModuleLogicDAL.AuditQuality(first, User).Status);
-            QualityEntity second = Add("第二", Month);
-            second.AuditStatus = 1;
-            ServiceResultEntity duplicate = TATModuleLogicDAL.AuditQuality(second, User);
-            Assert.Equal(-998, duplicate.OtherStatus);
-            Assert.Equal(open, OpenTransactions());
+            AssertAuditRefusals((name, month) => Add(name, month), TATModuleLogicDAL.AuditQuality);
         }
 
         [Fact]

@@ -21,12 +21,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic.Tests
 
         private static void AddJobPrice(DataTable prices, int job, int priceType, decimal count, decimal price)
         {
-            DataRow row = prices.NewRow();
-            row["JobsId"] = job;
-            row["PriceType"] = priceType;
-            row["OneCount"] = count;
-            row["OnePrice"] = price;
-            prices.Rows.Add(row);
+            AddRow(prices, ("JobsId", job), ("PriceType", priceType), ("OneCount", count), ("OnePrice", price));
         }
 
         /// <summary>Adds a policy and reads it back from the list, with its id and OPTimeStamp.</summary>
@@ -71,12 +66,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic.Tests
             DataTable goodsWages = GoodsWages(id, job);
             for (int goods = 1; goods <= wages.Length; goods++)
             {
-                DataRow row = goodsWages.NewRow();
-                row["GoodsID"] = goods;
-                row["PieceNum"] = 10m;
-                row["Wages"] = wages[goods - 1];
-                row["PublicWages"] = 0.5m;
-                goodsWages.Rows.Add(row);
+                AddRow(goodsWages, ("GoodsID", goods), ("PieceNum", 10m), ("Wages", wages[goods - 1]), ("PublicWages", 0.5m));
             }
             return TATModuleLogicDAL.EditWagesGoodsDetail(id, job, goodsWages.DataSet, User);
         }
@@ -180,22 +170,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic.Tests
         [Fact]
         public void AuditRefusesAStartBeforeSettlementAndASecondPolicyOfTheSameKindAndMonth()
         {
-            long open = OpenTransactions();
-            WagesEntity settled = Add("已结算月", new DateTime(2026, 11, 1), NewJobPrices());
-            settled.AuditStatus = 1;
-            ServiceResultEntity early = TATModuleLogicDAL.AuditWages(settled, User);
-            Assert.Equal(ServiceResultStatus.Warning, early.Status);
-            Assert.Equal(-999, early.OtherStatus);
-            Assert.Equal(open, OpenTransactions());
-
-            WagesEntity first = Add("第一", Month, NewJobPrices());
-            first.AuditStatus = 1;
-            Assert.Equal(ServiceResultStatus.Success, TATModuleLogicDAL.AuditWages(first, User).Status);
-            WagesEntity second = Add("第二", Month, NewJobPrices());
-            second.AuditStatus = 1;
-            ServiceResultEntity duplicate = TATModuleLogicDAL.AuditWages(second, User);
-            Assert.Equal(-998, duplicate.OtherStatus);
-            Assert.Equal(open, OpenTransactions());
+            AssertAuditRefusals((name, month) => Add(name, month, NewJobPrices()), TATModuleLogicDAL.AuditWages);
         }
 
         [Fact]
