@@ -522,6 +522,11 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                     new OracleParameter(":AttendanceID",OracleDbType.Int32,dfEntity.AttendanceID,ParameterDirection.Input)
                 };
                 result = result + trConn.ExecuteNonQuery(sbSql.ToString(), oracleParameters);
+                sbSql.Clear();
+
+                sbSql.Append(@"Delete from TP_TAT_AttFinesRules
+                               Where AttendanceID = :AttendanceID");
+                result = result + trConn.ExecuteNonQuery(sbSql.ToString(), oracleParameters);
 
                 trConn.Commit();
                 trConn.Disconnect();

@@ -105,9 +105,11 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic.Tests
             Assert.Equal(ServiceResultStatus.Success, TATModuleLogicDAL.AuditAttendance(read, User).Status);
             Assert.Equal(1, Convert.ToInt32(Single(TATModuleLogic.GetAttendance(new AttendanceEntity { AuditStatus = 1 }, User).Data.Tables[0])["AuditStatus"]));
 
+            SetRules(Settings(policy.AttendanceID, 1));
             Assert.Equal(ServiceResultStatus.Success, TATModuleLogicDAL.StopAttendance(Read("出勤考核二"), User).Status);
             Assert.Equal(0, Convert.ToInt32(Single(TATModuleLogic.GetAttendance(new AttendanceEntity(), User).Data.Tables[0])["ValueFlag"]));
             Assert.Equal(0, Jobs(policy.AttendanceID).Rows.Count);
+            Assert.Equal(0L, Scalar("select count(*) from TP_TAT_AttFinesRules"));
         }
 
         [Fact]
