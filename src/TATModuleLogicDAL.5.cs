@@ -607,6 +607,10 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                 // The delete count is added but never tested. Deleting zero detail rows still ends
                 // in commit and Success.
                 intResultNum = intResultNum + trConn.ExecuteNonQuery(strMasterSql.ToString(), detailDelParameters);
+                strMasterSql.Clear();
+                strMasterSql.Append(@"Delete from TP_TAT_QualityGoodsDetail
+                               Where QualityID = :QualityID");
+                intResultNum = intResultNum + trConn.ExecuteNonQuery(strMasterSql.ToString(), detailDelParameters);
 
                 //成功 提交
                 trConn.Commit();
