@@ -102,9 +102,9 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
 
                     strSql.Clear();
                     strSql.Append(@"Insert into TP_TAT_WagesGoodsDetail
-                                  (WagesID,JobsID,GoodsID,Wages,PublicWages,AccountID
+                                  (WagesID,JobsID,GoodsID,Wages,PublicWages,PieceNum,AccountID
                                    ,CreateUserID,UpdateUserID)
-                                   Select :WagesID,JobsID,GoodsID,Wages,PublicWages,AccountID
+                                   Select :WagesID,JobsID,GoodsID,Wages,PublicWages,PieceNum,AccountID
                                    ,:CreateUserID,:UpdateUserID
                                    From TP_TAT_WagesGoodsDetail where WagesID = :CopyWagesID");
                     // Product-level wages are copied as well, so the new policy starts with the

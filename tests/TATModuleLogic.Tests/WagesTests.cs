@@ -151,6 +151,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic.Tests
             DataTable goodsWages = GoodsWages(copy.WagesID, 1);
             Assert.Equal(2, goodsWages.Rows.Count);
             Assert.Equal(1.5m, Convert.ToDecimal(goodsWages.Select("GoodsID = 2")[0]["Wages"]));
+            Assert.Equal(10m, Convert.ToDecimal(goodsWages.Select("GoodsID = 2")[0]["PieceNum"]));
         }
 
         [Fact]
