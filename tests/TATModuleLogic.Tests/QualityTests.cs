@@ -69,8 +69,9 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic.Tests
 
             Assert.Equal(ServiceResultStatus.Success, TATModuleLogicDAL.StopQuality(Read("质量考核二"), User).Status);
             Assert.Equal(0, Convert.ToInt32(Single(TATModuleLogic.GetQuality(new QualityEntity(), User).Data.Tables[0])["ValueFlag"]));
-            Assert.Equal(ServiceResultStatus.NoData, TATModuleLogic.GetQualityDetailById(policy.QualityID).Status);
-            Assert.Equal(0, TATModuleLogic.GetQualityDetailById(policy.QualityID).Data.Tables[1].Rows.Count);
+            ServiceResultEntity stopped = TATModuleLogic.GetQualityDetailById(policy.QualityID);
+            Assert.Equal(ServiceResultStatus.NoData, stopped.Status);
+            Assert.Equal(0, stopped.Data.Tables[1].Rows.Count);
         }
 
         [Fact]
