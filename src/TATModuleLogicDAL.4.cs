@@ -78,11 +78,12 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                     {
                         sbSql.Clear();
                         sbSql.Append(@"Update TP_TAT_BasicSalaryDetail
-                                       Set BasicSalary=:BasicSalary,
+                                       Set JobsID=:JobsID,
+                                           BasicSalary=:BasicSalary,
                                            Subsidy=:Subsidy,
                                            MinimumSalary=:MinimumSalary,
                                            UpdateUserID=:UpdateUserID
-                                           Where BasicSalaryID=:BasicSalaryID and JobsID=:JobsID");
+                                           Where BasicSalaryID=:BasicSalaryID and JobsID=:OriginalJobsID");
                         OracleParameter[] oracleParameters = new OracleParameter[] 
                         {
                             new OracleParameter(":BasicSalary",OracleDbType.Decimal,dr["BasicSalary"],ParameterDirection.Input),
@@ -90,7 +91,8 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                             new OracleParameter(":MinimumSalary",OracleDbType.Decimal,dr["MinimumSalary"],ParameterDirection.Input),
                             new OracleParameter(":UpdateUserID",OracleDbType.Int32,userInfo.UserID,ParameterDirection.Input),
                             new OracleParameter(":BasicSalaryID",OracleDbType.Int32,BasicSalaryID,ParameterDirection.Input),
-                            new OracleParameter(":JobsID",OracleDbType.Int32,dr["JobsId"],ParameterDirection.Input)
+                            new OracleParameter(":JobsID",OracleDbType.Int32,dr["JobsId"],ParameterDirection.Input),
+                            new OracleParameter(":OriginalJobsID",OracleDbType.Int32,dr["JobsId",DataRowVersion.Original],ParameterDirection.Input)
                         };
                         result = result + oracleTrConn.ExecuteNonQuery(sbSql.ToString(), oracleParameters);
                     }

@@ -186,13 +186,14 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                         }
 
                         sSqlString.Clear();
-                        // The update is keyed by ProgressID and JobsID. The row's current JobsId
-                        // is used, so a changed JobsId targets the new key, not the original one.
+                        // The update is keyed by ProgressID and the row's original JobsId, so a
+                        // changed JobsId moves the stored row to the new job.
                         sSqlString.Append(@"Update TP_TAT_ProgressDetail
-                                       Set BaseAmount = :BaseAmount,
+                                       Set JobsID = :JobsID,
+                                           BaseAmount = :BaseAmount,
                                            IsEnd = :IsEnd,
                                            UpdateUserID = :UpdateUserID
-                                       Where ProgressID = :ProgressID and JobsID = :JobsID ");
+                                       Where ProgressID = :ProgressID and JobsID = :OriginalJobsID ");
                         var upParam = new OracleParameter[]
                         {
                             new OracleParameter(":BaseAmount",OracleDbType.Decimal,
@@ -204,7 +205,9 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                             new OracleParameter(":ProgressID",OracleDbType.Int32,
                             ProgressID, ParameterDirection.Input),									
                             new OracleParameter(":JobsID",OracleDbType.Int32,
-                            row["JobsId"], ParameterDirection.Input)
+                            row["JobsId"], ParameterDirection.Input),
+                            new OracleParameter(":OriginalJobsID",OracleDbType.Int32,
+                            row["JobsId",DataRowVersion.Original], ParameterDirection.Input)
                         };
                         iResult += trConn.ExecuteNonQuery(sSqlString.ToString(), upParam);
                     }

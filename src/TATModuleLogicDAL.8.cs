@@ -89,13 +89,14 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                         }
 
                         sbSql.Clear();
-                        // Rows are matched on AdministrationID plus JobsID. If an edit changes
-                        // JobsId, this update looks for the new value and not the old one.
+                        // Rows are matched on AdministrationID plus the row's original JobsID, so an
+                        // edit that changes JobsId moves the stored row to the new job.
                         sbSql.Append(@"Update TP_TAT_AdminDetail
-                                       Set BaseAmount = :BaseAmount,
+                                       Set JobsID = :JobsID,
+                                           BaseAmount = :BaseAmount,
                                            IsEnd = :IsEnd,
                                            UpdateUserID = :UpdateUserID
-                                       Where AdministrationID = :AdministrationID and JobsID = :JobsID ");
+                                       Where AdministrationID = :AdministrationID and JobsID = :OriginalJobsID ");
 
 
                         OracleParameter[] oraParam = new OracleParameter[]{
@@ -103,7 +104,8 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                             new OracleParameter(":IsEnd",OracleDbType.Int32,dr["IsEnd"], ParameterDirection.Input),
                             new OracleParameter(":UpdateUserID",OracleDbType.Int32,userInfo.UserID, ParameterDirection.Input),
                             new OracleParameter(":AdministrationID",OracleDbType.Int32,AdministrationID,ParameterDirection.Input),
-                            new OracleParameter(":JobsID", OracleDbType.Int32,dr["JobsId"], ParameterDirection.Input)
+                            new OracleParameter(":JobsID", OracleDbType.Int32,dr["JobsId"], ParameterDirection.Input),
+                            new OracleParameter(":OriginalJobsID", OracleDbType.Int32,dr["JobsId",DataRowVersion.Original], ParameterDirection.Input)
                         };
 
                         iRslt += trConn.ExecuteNonQuery(sbSql.ToString(), oraParam);

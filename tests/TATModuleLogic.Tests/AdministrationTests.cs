@@ -56,10 +56,12 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic.Tests
             DataTable details = Details(policy.AdministrationID);
             Assert.Equal(0, Convert.ToInt32(details.Select("JobsID = 1")[0]["IsEnd"]));
             details.Select("JobsID = 1")[0]["BaseAmount"] = 15m;
+            details.Select("JobsID = 1")[0]["JobsId"] = 3;
             details.Select("JobsID = 2")[0].Delete();
             ServiceResultEntity saved = TATModuleLogicDAL.EditAdminDetail(policy.AdministrationID, details.DataSet, User);
             Assert.Equal("行政考核明细保存成功。", saved.Message);
             Assert.Equal(15m, Convert.ToDecimal(Single(Details(policy.AdministrationID))["BaseAmount"]));
+            Assert.Equal("包装工", Single(Details(policy.AdministrationID))["JobsName"]);
 
             policy.AdministrationName = "行政考核二";
             policy.AdministrationType = 3;

@@ -57,10 +57,12 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic.Tests
             DataTable details = Details(policy.BasicSalaryID);
             Assert.Equal(2, details.Rows.Count);
             details.Select("JobsID = 1")[0]["BasicSalary"] = 3100m;
+            details.Select("JobsID = 1")[0]["JobsId"] = 3;
             details.Select("JobsID = 2")[0].Delete();
             ServiceResultEntity edited = TATModuleLogicDAL.EditBasicSalaryDetail(policy.BasicSalaryID, details.DataSet, User, null);
             Assert.Equal("基本工资策略新建成功。", edited.Message);
             Assert.Equal(3100m, Convert.ToDecimal(Single(Details(policy.BasicSalaryID))["BasicSalary"]));
+            Assert.Equal(3, Convert.ToInt32(Single(Details(policy.BasicSalaryID))["JobsID"]));
 
             policy.BasicSalaryName = "基本工资二";
             Assert.Equal(ServiceResultStatus.Success, TATModuleLogicDAL.UpdateBasicSalary(policy, User).Status);
