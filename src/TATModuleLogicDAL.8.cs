@@ -203,9 +203,10 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                 {
                     //编辑管理岗位工资数据
                     ServiceResultEntity managers = EditManagers(ManagerSalaryId, dsDetail, userInfo, trConn);
-                    // A refused manager has already rolled back and closed this transaction.
                     if (managers.Status == ServiceResultStatus.VALIDATIONFAILED)
                     {
+                        trConn.Rollback();
+                        trConn.Disconnect();
                         return managers;
                     }
                 }
@@ -343,9 +344,10 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
 
                 //编辑管理岗位工资数据
                 ServiceResultEntity managers = EditManagers(System.Convert.ToInt32(msEntity.ManagerSalaryID), dsDetail, userInfo, trConn);
-                // A refused manager has already rolled back and closed this transaction.
                 if (managers.Status == ServiceResultStatus.VALIDATIONFAILED)
                 {
+                    trConn.Rollback();
+                    trConn.Disconnect();
                     return managers;
                 }
                 

@@ -53,8 +53,12 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                 string strMemberName = ValidationManagers(oracleTrConn, ManagerSalaryID, dsDetail);
                 if (strMemberName != string.Empty)
                 { 
-                    oracleTrConn.Rollback();
-                    oracleTrConn.Disconnect();
+                    // A caller's transaction is left for the caller to end.
+                    if (blnIsInnerTr)
+                    {
+                        oracleTrConn.Rollback();
+                        oracleTrConn.Disconnect();
+                    }
                     result.Status = Constant.ServiceResultStatus.VALIDATIONFAILED;
                     result.Message = strMemberName + "已经是其他组内成员，不可设置为管理者.";
                     return result;

@@ -1,6 +1,7 @@
 using System;
 using System.Data;
 using Brisalin.LANLEVO.PRD.Basics.BaseResources.Constant;
+using Brisalin.LANLEVO.PRD.Basics.DataAccess;
 using Brisalin.LANLEVO.PRD.WCF.DataModels;
 using Xunit;
 
@@ -146,6 +147,14 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic.Tests
             ServiceResultEntity alone = TATModuleLogicDAL.EditManagers(policy.ManagerSalaryID, Managers(policy.ManagerSalaryID, 2), User, null);
             Assert.Equal(ServiceResultStatus.VALIDATIONFAILED, alone.Status);
             Assert.Equal("李四已经是其他组内成员，不可设置为管理者.", alone.Message);
+
+            // A caller's own transaction is refused too, and left open for the caller to end.
+            IDBTransaction shared = ClsDbFactory.CreateDBTransaction(DataBaseType.Oracle, DataManager.ConnectionString);
+            shared.Connect();
+            Assert.Equal(ServiceResultStatus.VALIDATIONFAILED, TATModuleLogicDAL.EditManagers(policy.ManagerSalaryID, Managers(policy.ManagerSalaryID, 2), User, shared).Status);
+            Assert.Equal(ConnectionState.Open, shared.ConnState);
+            shared.Rollback();
+            shared.Disconnect();
 
             policy.ManagerSalaryName = "改名不留";
             ServiceResultEntity edited = TATModuleLogicDAL.EditManagerSalary(policy, Managers(policy.ManagerSalaryID, 3, 2), User);
