@@ -135,8 +135,13 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
             }
             catch (Exception ex)
             {
-                // Rethrowing with "throw ex" resets the stack trace, and a transaction this method
-                // opened is neither rolled back nor disconnected here.
+                // A transaction this method opened is rolled back and disconnected; then the
+                // exception is rethrown ("throw ex" resets the stack trace).
+                if (autoCommit && oracleTrConn.ConnState == ConnectionState.Open)
+                {
+                    oracleTrConn.Rollback();
+                    oracleTrConn.Disconnect();
+                }
                 throw ex;
             }
         }

@@ -638,6 +638,11 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
             }
             catch (Exception ex)
             {
+                if (IsCommitted && oracleTrConn.ConnState == ConnectionState.Open)
+                {
+                    oracleTrConn.Rollback();
+                    oracleTrConn.Disconnect();
+                }
                 throw ex;
             }
         }

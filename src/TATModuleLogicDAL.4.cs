@@ -21,10 +21,10 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
         /// <returns>ServiceResultEntity</returns>
         public static ServiceResultEntity EditBasicSalaryDetail(int BasicSalaryID, DataSet dsDetail, SUserInfo userInfo, IDBTransaction oracleTrConn)
         {
+            bool flag = false;
             try
             {
                 Int32 result = 0;
-                bool flag = false;
 
                 // A flag records whether this method created the transaction, because only the
                 // owner may connect, commit, roll back and disconnect it.
@@ -144,6 +144,11 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
             }
             catch (Exception e)
             {
+                if (flag && oracleTrConn.ConnState == ConnectionState.Open)
+                {
+                    oracleTrConn.Rollback();
+                    oracleTrConn.Disconnect();
+                }
                 throw e;
             }
         }
@@ -360,10 +365,10 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
         /// <returns>ServiceResultEntity</returns>
         public static ServiceResultEntity EditAttendanceDetail(int AttendanceID, DataSet dsDetail, SUserInfo userInfo, IDBTransaction oracleTrConn)
         {
+            bool flag = false;
             try
             {
                 Int32 result = 0;
-                bool flag = false;
 
                 // A flag records whether this method created the transaction, because only the
                 // owner may connect, commit, roll back and disconnect it.
@@ -468,6 +473,11 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
             }
             catch (Exception e)
             {
+                if (flag && oracleTrConn.ConnState == ConnectionState.Open)
+                {
+                    oracleTrConn.Rollback();
+                    oracleTrConn.Disconnect();
+                }
                 throw e;
             }
         }

@@ -177,6 +177,11 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
             }
             catch (Exception ex)
             {
+                if (blnIsInnerTr && oracleTrConn.ConnState == ConnectionState.Open)
+                {
+                    oracleTrConn.Rollback();
+                    oracleTrConn.Disconnect();
+                }
                 throw ex;
             }
         }
