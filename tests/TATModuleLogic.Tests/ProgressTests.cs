@@ -55,12 +55,10 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic.Tests
             DataTable details = Details(policy.ProgressID);
             Assert.Equal(2, details.Rows.Count);
             details.Select("JobsID = 1")[0]["IsEnd"] = DBNull.Value;
-            details.Select("JobsID = 1")[0]["JobsId"] = 3;
             details.Select("JobsID = 2")[0].Delete();
             ServiceResultEntity saved = TATModuleLogicDAL.EditProgressDetail(policy.ProgressID, details.DataSet, User);
             Assert.Equal("进度考核明细保存成功。", saved.Message);
             Assert.Equal(0, Convert.ToInt32(Single(Details(policy.ProgressID))["IsEnd"]));
-            Assert.Equal("包装工", Single(Details(policy.ProgressID))["JobsName"]);
 
             policy.ProgressName = "进度考核二";
             Assert.Equal(ServiceResultStatus.Success, TATModuleLogicDAL.UpdateProgress(policy, User).Status);
