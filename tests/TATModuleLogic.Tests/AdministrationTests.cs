@@ -60,8 +60,9 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic.Tests
             details.Select("JobsID = 2")[0].Delete();
             ServiceResultEntity saved = TATModuleLogicDAL.EditAdminDetail(policy.AdministrationID, details.DataSet, User);
             Assert.Equal("行政考核明细保存成功。", saved.Message);
-            Assert.Equal(15m, Convert.ToDecimal(Single(Details(policy.AdministrationID))["BaseAmount"]));
-            Assert.Equal("包装工", Single(Details(policy.AdministrationID))["JobsName"]);
+            DataRow kept = Single(Details(policy.AdministrationID));
+            Assert.Equal(15m, Convert.ToDecimal(kept["BaseAmount"]));
+            Assert.Equal("包装工", kept["JobsName"]);
 
             policy.AdministrationName = "行政考核二";
             policy.AdministrationType = 3;

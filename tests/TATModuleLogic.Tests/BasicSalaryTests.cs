@@ -61,8 +61,9 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic.Tests
             details.Select("JobsID = 2")[0].Delete();
             ServiceResultEntity edited = TATModuleLogicDAL.EditBasicSalaryDetail(policy.BasicSalaryID, details.DataSet, User, null);
             Assert.Equal("基本工资策略新建成功。", edited.Message);
-            Assert.Equal(3100m, Convert.ToDecimal(Single(Details(policy.BasicSalaryID))["BasicSalary"]));
-            Assert.Equal(3, Convert.ToInt32(Single(Details(policy.BasicSalaryID))["JobsID"]));
+            DataRow kept = Single(Details(policy.BasicSalaryID));
+            Assert.Equal(3100m, Convert.ToDecimal(kept["BasicSalary"]));
+            Assert.Equal(3, Convert.ToInt32(kept["JobsID"]));
 
             policy.BasicSalaryName = "基本工资二";
             Assert.Equal(ServiceResultStatus.Success, TATModuleLogicDAL.UpdateBasicSalary(policy, User).Status);
