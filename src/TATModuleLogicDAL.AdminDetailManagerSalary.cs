@@ -203,7 +203,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                 {
                     //编辑管理岗位工资数据
                     ServiceResultEntity managers = EditManagers(ManagerSalaryId, dsDetail, userInfo, trConn);
-                    if (managers.Status == ServiceResultStatus.VALIDATIONFAILED)
+                    if (managers.Status == ServiceResultStatus.Warning)
                     {
                         trConn.Rollback();
                         trConn.Disconnect();
@@ -278,7 +278,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                 {
                     trConn.Rollback();
                     trConn.Disconnect();
-                    resultEntity.Status = ServiceResultStatus.NoModifyData;
+                    resultEntity.Status = ServiceResultStatus.NoData;
                     resultEntity.Message = string.Format(Messages.MSG_CMN_W001, "管理岗位工资策略", "新建");
                 }
                 else
@@ -344,7 +344,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
 
                 //编辑管理岗位工资数据
                 ServiceResultEntity managers = EditManagers(System.Convert.ToInt32(msEntity.ManagerSalaryID), dsDetail, userInfo, trConn);
-                if (managers.Status == ServiceResultStatus.VALIDATIONFAILED)
+                if (managers.Status == ServiceResultStatus.Warning)
                 {
                     trConn.Rollback();
                     trConn.Disconnect();
@@ -356,8 +356,8 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                     trConn.Rollback();
                     trConn.Disconnect();
                     // A zero count here means the timestamp did not match or the id does not
-                    // exist. Both are reported as OPTimeStampError.
-                    resultEntity.Status = ServiceResultStatus.OPTimeStampError;//-102
+                    // exist. Both are reported as ConcurrencyError.
+                    resultEntity.Status = ServiceResultStatus.ConcurrencyError;//-102
                     resultEntity.Message = string.Format(Messages.MSG_CMN_W001, "管理岗位工资策略", "修改");
                 }
                 else
@@ -400,7 +400,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                 trConn.Connect();
 
                 //确认审批状态
-                if (msEntity.AuditStatus == System.Convert.ToInt32(AuditStatus.True))
+                if (msEntity.AuditStatus == System.Convert.ToInt32(AuditStatus.Approved))
                 {
                     // Validation reads inside the same transaction as the update below, so both
                     // the settlement month and the duplicate check see this connection's view of
@@ -440,7 +440,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                              Where ManagerSalaryID=:ManagerSalaryID
                                And OPTimeStamp=:OPTimeStamp");
                 // The update is guarded by OPTimeStamp, so approving a policy that was edited
-                // after it was loaded updates nothing and returns OPTimeStampError.
+                // after it was loaded updates nothing and returns ConcurrencyError.
                 OracleParameter[] oraParam = new OracleParameter[]{
                     new OracleParameter(":AuditStatus",OracleDbType.Int32,msEntity.AuditStatus,ParameterDirection.Input),
                     new OracleParameter(":Auditor",OracleDbType.Int32,userInfo.UserID,ParameterDirection.Input),
@@ -454,7 +454,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                 {
                     trConn.Rollback();
                     trConn.Disconnect();
-                    resultEntity.Status = ServiceResultStatus.OPTimeStampError;//-102
+                    resultEntity.Status = ServiceResultStatus.ConcurrencyError;//-102
                     resultEntity.Message = string.Format(Messages.MSG_CMN_W001, "管理岗位工资策略", "审批");
                 }
                 else
@@ -517,7 +517,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                 {
                     trConn.Rollback();
                     trConn.Disconnect();
-                    resultEntity.Status = ServiceResultStatus.OPTimeStampError;//-102
+                    resultEntity.Status = ServiceResultStatus.ConcurrencyError;//-102
                     resultEntity.Message = string.Format(Messages.MSG_CMN_W001, "管理岗位工资策略", "停用");
                     return resultEntity;
                 }

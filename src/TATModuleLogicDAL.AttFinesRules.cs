@@ -121,7 +121,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                 {
                     oracleTrConn.Rollback();
                     oracleTrConn.Disconnect();
-                    returnEntity.Status = Constant.ServiceResultStatus.Failed;
+                    returnEntity.Status = Constant.ServiceResultStatus.NoData;
                     returnEntity.Message = string.Format(Messages.MSG_CMN_W001, "出勤考核明细", "新建");
                 }
                 else

@@ -34,12 +34,12 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                 //打开事务连接
                 trConn.Connect();
                 //仅审批时进行判断
-                if (dfEntity.AuditStatus == Convert.ToInt32(Constant.AuditStatus.Audited))
+                if (dfEntity.AuditStatus == Convert.ToInt32(Constant.AuditStatus.Approved))
                 {
                     //先判断输入的出勤考核策略是否符合条件
                     otherResult = ValidationAttendance(trConn, dfEntity, userInfo);
                     // A non-zero result is a business refusal, not a failure. The caller gets
-                    // FurtherInformation plus the raw code in OtherStatus, so it can tell -999
+                    // Warning plus the raw code in OtherStatus, so it can tell -999
                     // from -998 without parsing the message.
                     if (otherResult != 0)
                     {
@@ -47,7 +47,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                         trConn.Disconnect();
 
                         //返回判断结果
-                        rstEntity.Status = Constant.ServiceResultStatus.FurtherInformation;
+                        rstEntity.Status = Constant.ServiceResultStatus.Warning;
                         rstEntity.OtherStatus = otherResult;
                         //业务判断不成立时设置错误信息
                         if (otherResult == -999)
@@ -88,7 +88,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
 
                 intResultNum = trConn.ExecuteNonQuery(strMasterSql.ToString(), masterParameters);
                 // Zero rows updated means a concurrent change or a missing ID. This is reported as
-                // Modified, so the client reloads instead of retrying blindly.
+                // ConcurrencyError, so the client reloads instead of retrying blindly.
                 if (intResultNum == 0)
                 {
                     //失败 回滚
@@ -97,7 +97,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                     trConn.Disconnect();
 
                     //返回结果
-                    rstEntity.Status = Constant.ServiceResultStatus.Modified;
+                    rstEntity.Status = Constant.ServiceResultStatus.ConcurrencyError;
                     // The audit date stored is the system settlement date from GetAccountDate, not
                     // the server clock.
                     rstEntity.Message = string.Format(Messages.MSG_CMN_W001, "出勤考核", "审批"); ;
@@ -234,7 +234,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                     };
                     otherResult = trConn.ExecuteNonQuery(strMasterSql.ToString(), goodsDetailParameters);
                 }
-                // OperationError rather than Modified, since an insert has no timestamp to
+                // NoData rather than ConcurrencyError, since an insert has no timestamp to
                 // conflict on.
                 if (intResultNum == 0)
                 {
@@ -244,7 +244,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                     trConn.Disconnect();
 
                     //返回结果
-                    rstEntity.Status = Constant.ServiceResultStatus.OperationError;
+                    rstEntity.Status = Constant.ServiceResultStatus.NoData;
                     rstEntity.Message = string.Format(Messages.MSG_CMN_W001, "质量考核策略", "新建");
                 }
                 else
@@ -323,7 +323,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                 intResultNum = trConn.ExecuteNonQuery(strMasterSql.ToString(), masterParameters);
 
                 // No matching row means the timestamp is stale or the ID is gone. Either way the
-                // edit is refused with Modified.
+                // edit is refused with ConcurrencyError.
                 if (intResultNum == 0)
                 {
                     //失败 回滚
@@ -332,7 +332,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                     trConn.Disconnect();
 
                     //返回结果
-                    rstEntity.Status = Constant.ServiceResultStatus.Modified;
+                    rstEntity.Status = Constant.ServiceResultStatus.ConcurrencyError;
                     rstEntity.Message = string.Format(Messages.MSG_CMN_W001, "质量考核信息", "修改");
                 }
                 else
@@ -446,8 +446,8 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                 //打开事务连接
                 trConn.Connect();
 
-                // Same rule as attendance: the checks gate only a move to Audited.
-                if (dfEntity.AuditStatus == Convert.ToInt32(Constant.AuditStatus.Audited))
+                // Same rule as attendance: the checks gate only a move to Approved.
+                if (dfEntity.AuditStatus == Convert.ToInt32(Constant.AuditStatus.Approved))
                 {
                     //先判断输入的质量考核策略是否符合条件
                     otherResult = ValidationQuality(trConn, dfEntity, userInfo);
@@ -459,7 +459,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                         trConn.Disconnect();
 
                         //返回判断结果
-                        rstEntity.Status = Constant.ServiceResultStatus.FurtherInformation;
+                        rstEntity.Status = Constant.ServiceResultStatus.Warning;
                         rstEntity.OtherStatus = otherResult;
                         //业务判断不成立时设置错误信息
                         if (otherResult == -999)
@@ -509,7 +509,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                     trConn.Disconnect();
 
                     //返回结果
-                    rstEntity.Status = Constant.ServiceResultStatus.Modified;
+                    rstEntity.Status = Constant.ServiceResultStatus.ConcurrencyError;
                     rstEntity.Message = string.Format(Messages.MSG_CMN_W001, "质量考核策略", "审批"); ;
                 }
                 else
@@ -586,7 +586,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                     trConn.Disconnect();
 
                     //返回结果
-                    rstEntity.Status = Constant.ServiceResultStatus.Modified;
+                    rstEntity.Status = Constant.ServiceResultStatus.ConcurrencyError;
                     rstEntity.Message = string.Format(Messages.MSG_CMN_W001, "质量考核策略", "停用");
                     return rstEntity;
                 }

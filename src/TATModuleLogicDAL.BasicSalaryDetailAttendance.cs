@@ -126,7 +126,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                 {
                     oracleTrConn.Rollback();
                     oracleTrConn.Disconnect();
-                    rEntity.Status = ServiceResultStatus.Fault;
+                    rEntity.Status = ServiceResultStatus.NoData;
                     // The success and failure messages use the wording for create even when rows
                     // were only updated or deleted.
                     rEntity.Message = string.Format(Messages.MSG_CMN_W001, "基本工资策略", "新建");
@@ -255,7 +255,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                 {
                     trConn.Rollback();
                     trConn.Disconnect();
-                    rEntity.Status = ServiceResultStatus.Fault;
+                    rEntity.Status = ServiceResultStatus.NoData;
                     rEntity.Message = string.Format(Messages.MSG_CMN_W001, "出勤考核", "新建");
                     return rEntity;
                 }
@@ -278,7 +278,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                     trConn.Disconnect();
                 }
                 rEntity.Exception = e;
-                rEntity.Status = ServiceResultStatus.SysException;
+                rEntity.Status = ServiceResultStatus.Exception;
                 return rEntity;
             }
         }
@@ -332,7 +332,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                 {
                     trConn.Rollback();
                     trConn.Disconnect();
-                    rEntity.Status = ServiceResultStatus.Update;
+                    rEntity.Status = ServiceResultStatus.ConcurrencyError;
                     rEntity.Message = string.Format(Messages.MSG_CMN_W001, "出勤考核", "修改");
                     return rEntity;
                 }
@@ -353,7 +353,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                     trConn.Disconnect();
                 }
                 rEntity.Exception = e;
-                rEntity.Status = ServiceResultStatus.SysException;
+                rEntity.Status = ServiceResultStatus.Exception;
                 return rEntity;
             }
         }
@@ -457,7 +457,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                 {
                     oracleTrConn.Rollback();
                     oracleTrConn.Disconnect();
-                    rEntity.Status = ServiceResultStatus.Fault;
+                    rEntity.Status = ServiceResultStatus.NoData;
                     rEntity.Message = string.Format(Messages.MSG_CMN_W001, "出勤考核", "新建");
                     return rEntity;
                 }
@@ -520,7 +520,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                 {
                     trConn.Rollback();
                     trConn.Disconnect();
-                    rEntity.Status = ServiceResultStatus.Update;
+                    rEntity.Status = ServiceResultStatus.ConcurrencyError;
                     rEntity.Message = string.Format(Messages.MSG_CMN_W001, "出勤考核", "停用");
                     return rEntity;
                 }
@@ -554,7 +554,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                     trConn.Disconnect();
                 }
                 rEntity.Exception = e;
-                rEntity.Status = ServiceResultStatus.SysException;
+                rEntity.Status = ServiceResultStatus.Exception;
                 return rEntity;
             }
         }

@@ -85,7 +85,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                 {
                     tr.Rollback();
                     tr.Disconnect();
-                    serviceResult.Status = Constant.ServiceResultStatus.Failure;
+                    serviceResult.Status = Constant.ServiceResultStatus.NoData;
                     serviceResult.Message = string.Format(Messages.MSG_CMN_W001, "缺陷扣罚策略", "新建");
                 }
                 else
@@ -102,7 +102,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
             catch (Exception ex)
             {
                 // Rollback is attempted only while the connection is still open. A failure in
-                // Connect itself leaves nothing to roll back, and only the SqlError status and the
+                // Connect itself leaves nothing to roll back, and only the Exception status and the
                 // exception are returned.
                 if (tr.ConnState == ConnectionState.Open)
                 {
@@ -111,7 +111,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                 }
 
                 serviceResult.Exception = ex;
-                serviceResult.Status = Constant.ServiceResultStatus.SqlError;
+                serviceResult.Status = Constant.ServiceResultStatus.Exception;
 
                 return serviceResult;
             }
@@ -181,7 +181,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                 }
 
                 serviceResult.Exception = ex;
-                serviceResult.Status = Constant.ServiceResultStatus.SqlError;
+                serviceResult.Status = Constant.ServiceResultStatus.Exception;
 
                 return serviceResult;
             }
@@ -328,7 +328,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                 }
 
                 serviceResult.Exception = ex;
-                serviceResult.Status = Constant.ServiceResultStatus.SqlError;
+                serviceResult.Status = Constant.ServiceResultStatus.Exception;
 
                 return serviceResult;
             }
@@ -402,7 +402,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                 }
 
                 serviceResult.Exception = ex;
-                serviceResult.Status = Constant.ServiceResultStatus.SqlError;
+                serviceResult.Status = Constant.ServiceResultStatus.Exception;
 
                 return serviceResult;
             }
@@ -521,7 +521,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                 }
 
                 serviceResult.Exception = ex;
-                serviceResult.Status = Constant.ServiceResultStatus.SqlError;
+                serviceResult.Status = Constant.ServiceResultStatus.Exception;
 
                 return serviceResult;
             }

@@ -34,7 +34,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
             {
                 // With no caller-supplied transaction, this method opens its own and owns commit,
                 // rollback and disconnect for it.
-                oracleTrConn = ClsDbFactory.CreateDBTransaction(DataBaseType.ORACLE, DataManager.ConnectionString);
+                oracleTrConn = ClsDbFactory.CreateDBTransaction(DataBaseType.Oracle, DataManager.ConnectionString);
                 blnIsInnerTr=true;
             }
 
@@ -59,7 +59,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                         oracleTrConn.Rollback();
                         oracleTrConn.Disconnect();
                     }
-                    result.Status = Constant.ServiceResultStatus.VALIDATIONFAILED;
+                    result.Status = Constant.ServiceResultStatus.Warning;
                     result.Message = strMemberName + "已经是其他组内成员，不可设置为管理者.";
                     return result;
                 }
@@ -157,20 +157,20 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
 
                 // rtn adds up the affected-row counts of every statement. For example, two added
                 // managers plus one deleted manager with three members gives 2 + 3 + 1 = 6. Zero
-                // means nothing was written, so the inner transaction is rolled back and NOTUPDATE
+                // means nothing was written, so the inner transaction is rolled back and NoData
                 // is reported instead of success.
                 if (blnIsInnerTr && rtn == 0)
                 {
                     oracleTrConn.Rollback();
                     oracleTrConn.Disconnect();
-                    result.Status = Constant.ServiceResultStatus.NOTUPDATE;
+                    result.Status = Constant.ServiceResultStatus.NoData;
                     result.Message = string.Format(Messages.MSG_CMN_W001, "管理岗位工资策略", "新建");                   
                 }
                 else
                 {
                     oracleTrConn.Commit();
                     oracleTrConn.Disconnect();
-                    result.Status = Constant.ServiceResultStatus.SUCCESSFUL;
+                    result.Status = Constant.ServiceResultStatus.Success;
                     result.Message = string.Format(Messages.MSG_CMN_I001, "管理岗位工资策略", "新建");
                 }
                 return result;
@@ -335,7 +335,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
             int rtn = 0;
             // This method always opens and ends its own transaction. Unlike EditManagers, it
             // cannot join a caller's transaction.
-            IDBTransaction oracleTrConn = ClsDbFactory.CreateDBTransaction(DataBaseType.ORACLE, DataManager.ConnectionString);
+            IDBTransaction oracleTrConn = ClsDbFactory.CreateDBTransaction(DataBaseType.Oracle, DataManager.ConnectionString);
           
             ServiceResultEntity result = new ServiceResultEntity();
             StringBuilder strSql = new StringBuilder();
@@ -350,7 +350,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                 { 
                     oracleTrConn.Rollback();
                     oracleTrConn.Disconnect();
-                    result.Status = Constant.ServiceResultStatus.VALIDATIONFAILED;
+                    result.Status = Constant.ServiceResultStatus.Warning;
                     result.Message = strMemberName + "已经是管理者，不可加入其他组内.";
                     return result;
                 }
@@ -398,12 +398,12 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                 }
 
                 // Zero affected rows, for example when every row had an empty StaffID, is reported
-                // as NOTUPDATE, and the empty transaction is rolled back.
+                // as NoData, and the empty transaction is rolled back.
                 if (rtn == 0)
                 {
                     oracleTrConn.Rollback();
                     oracleTrConn.Disconnect();
-                    result.Status = Constant.ServiceResultStatus.NOTUPDATE;
+                    result.Status = Constant.ServiceResultStatus.NoData;
                     result.Message = string.Format(Messages.MSG_CMN_W001, "管理组内成员", "编辑");
 
                 }
@@ -411,7 +411,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                 {
                     oracleTrConn.Commit();
                     oracleTrConn.Disconnect();
-                    result.Status = Constant.ServiceResultStatus.SUCCESSFUL;
+                    result.Status = Constant.ServiceResultStatus.Success;
                     result.Message = string.Format(Messages.MSG_CMN_I001, "管理组内成员", "编辑");
                 }
                 return result;
@@ -427,7 +427,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                     oracleTrConn.Disconnect();
                 }
                 result.Exception = ex;
-                result.Status = Constant.ServiceResultStatus.ERROR;
+                result.Status = Constant.ServiceResultStatus.Exception;
 
                 return result;
             }
@@ -447,7 +447,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
         public static ServiceResultEntity AddAttendanceDetail(AttendanceDetailEntity attendanceDetailEntity, DataSet dsDetail, SUserInfo userInfo)
         {
             int rtn = 0;
-            IDBTransaction oracleTrConn = ClsDbFactory.CreateDBTransaction(DataBaseType.ORACLE, DataManager.ConnectionString);
+            IDBTransaction oracleTrConn = ClsDbFactory.CreateDBTransaction(DataBaseType.Oracle, DataManager.ConnectionString);
 
             ServiceResultEntity result = new ServiceResultEntity();
             
@@ -496,7 +496,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                 {
                     oracleTrConn.Rollback();
                     oracleTrConn.Disconnect();
-                    result.Status = Constant.ServiceResultStatus.NOTUPDATE;
+                    result.Status = Constant.ServiceResultStatus.NoData;
                     result.Message = string.Format(Messages.MSG_CMN_W001, "出勤考核明细", "新建");
 
                 }
@@ -504,7 +504,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                 {
                     oracleTrConn.Commit();
                     oracleTrConn.Disconnect();
-                    result.Status = Constant.ServiceResultStatus.SUCCESSFUL;
+                    result.Status = Constant.ServiceResultStatus.Success;
                     result.Message = string.Format(Messages.MSG_CMN_I001, "出勤考核明细", "新建");
                 }
                 return result;
@@ -517,7 +517,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                     oracleTrConn.Disconnect();
                 }
                 result.Exception = ex;
-                result.Status = Constant.ServiceResultStatus.ERROR;
+                result.Status = Constant.ServiceResultStatus.Exception;
 
                 return result;
             }
@@ -533,7 +533,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
         public static ServiceResultEntity EditAttendanceDetail(AttendanceDetailEntity attendanceDetailEntity, DataSet dsDetail, SUserInfo userInfo)
         {
             int rtn = 0;
-            IDBTransaction oracleTrConn = ClsDbFactory.CreateDBTransaction(DataBaseType.ORACLE, DataManager.ConnectionString);
+            IDBTransaction oracleTrConn = ClsDbFactory.CreateDBTransaction(DataBaseType.Oracle, DataManager.ConnectionString);
 
             ServiceResultEntity result = new ServiceResultEntity();
             StringBuilder strSql = new StringBuilder();
@@ -587,19 +587,19 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
 
                 // rtn counts only the header update, not the fine-rule changes. Zero means the
                 // timestamp check failed, so everything, including the fine-rule changes, is
-                // rolled back and OTHERCHANGED is reported.
+                // rolled back and ConcurrencyError is reported.
                 if (rtn == 0)
                 {
                     oracleTrConn.Rollback();
                     oracleTrConn.Disconnect();
-                    result.Status = Constant.ServiceResultStatus.OTHERCHANGED;
+                    result.Status = Constant.ServiceResultStatus.ConcurrencyError;
                     result.Message = string.Format(Messages.MSG_CMN_W001, "出勤考核明细", "修改");
                 }
                 else
                 {
                     oracleTrConn.Commit();
                     oracleTrConn.Disconnect();
-                    result.Status = Constant.ServiceResultStatus.SUCCESSFUL;
+                    result.Status = Constant.ServiceResultStatus.Success;
                     result.Message = string.Format(Messages.MSG_CMN_I001, "出勤考核明细", "修改");
                 }
                 return result;
@@ -614,7 +614,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                     oracleTrConn.Disconnect();
                 }
                 result.Exception = ex;
-                result.Status = result.Status = Constant.ServiceResultStatus.ERROR;
+                result.Status = result.Status = Constant.ServiceResultStatus.Exception;
 
                 return result;
             }

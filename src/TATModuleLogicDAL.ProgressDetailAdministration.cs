@@ -27,7 +27,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
             // both changes commit together or not at all.
             int iResult = 0;
             IDBTransaction trConn = ClsDbFactory.CreateDBTransaction(
-                DataBaseType.ORACLE, DataManager.ConnectionString);
+                DataBaseType.Oracle, DataManager.ConnectionString);
             var trResult = new ServiceResultEntity();
 
             try
@@ -51,13 +51,13 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                 };
                 iResult = trConn.ExecuteNonQuery(sSqlString.ToString(), udpParam);
                 // Zero rows updated means the rule was not found or its timestamp no longer
-                // matches. The method rolls back and returns FAILURE without touching the details.
+                // matches. The method rolls back and returns ConcurrencyError without touching the details.
                 if (iResult == 0)
                 {
                     trConn.Rollback();
                     trConn.Disconnect();
 
-                    trResult.Status = ServiceResultStatus.FAILURE;
+                    trResult.Status = ServiceResultStatus.ConcurrencyError;
                     trResult.Message = String.Format(Messages.MSG_CMN_W001, "进度考核策略", "停用");
                     return trResult;
                 }
@@ -80,14 +80,14 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                 trConn.Commit();
                 trConn.Disconnect();
 
-                trResult.Status = ServiceResultStatus.SUCCESS;
+                trResult.Status = ServiceResultStatus.Success;
                 trResult.Message = String.Format(Messages.MSG_CMN_I001, "进度考核策略", "停用");
                 return trResult;
             }
             catch (Exception ae)
             {
                 // Rollback and disconnect run only if the connection actually opened. A failure
-                // inside Connect returns EXCEPTION without either call.
+                // inside Connect returns Exception without either call.
                 if (trConn.ConnState == ConnectionState.Open)
                 {
                     trConn.Rollback();
@@ -95,7 +95,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                 }
 
                 trResult.Exception = ae;
-                trResult.Status = ServiceResultStatus.EXCEPTION;
+                trResult.Status = ServiceResultStatus.Exception;
                 return trResult;
             }
         }
@@ -111,7 +111,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
             // exception rolls back every row written so far.
             int iResult = 0;
             IDBTransaction trConn = ClsDbFactory.CreateDBTransaction(
-                DataBaseType.ORACLE, DataManager.ConnectionString);
+                DataBaseType.Oracle, DataManager.ConnectionString);
             var trResult = new ServiceResultEntity();
 
             try
@@ -122,7 +122,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                 var dtStation = dsSourse.Tables[0];
                 // Only rows in the Added, Modified or Deleted state cause SQL. Unchanged and
                 // Detached rows are skipped. An empty table commits nothing and still reports
-                // SUCCESS.
+                // Success.
                 foreach (DataRow row in dtStation.Rows)
                 {
 
@@ -237,7 +237,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                 trConn.Commit();
                 trConn.Disconnect();
 
-                trResult.Status = ServiceResultStatus.SUCCESS;
+                trResult.Status = ServiceResultStatus.Success;
                 trResult.Message = String.Format(Messages.MSG_CMN_I001, "进度考核明细", "保存");
                 return trResult;
 
@@ -251,7 +251,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                 }
 
                 trResult.Exception = ae;
-                trResult.Status = ServiceResultStatus.EXCEPTION;
+                trResult.Status = ServiceResultStatus.Exception;
                 return trResult;
             }
 
@@ -269,7 +269,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
             // status.
             int iCopy = 0;
             IDBTransaction trConn = ClsDbFactory.CreateDBTransaction(
-                DataBaseType.ORACLE, DataManager.ConnectionString);
+                DataBaseType.Oracle, DataManager.ConnectionString);
             var trResult = new ServiceResultEntity();
 
             try
@@ -355,7 +355,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                 {
                     trConn.Rollback();
                     trConn.Disconnect();
-                    trResult.Status = ServiceResultStatus.NO_DATA;
+                    trResult.Status = ServiceResultStatus.NoData;
                     trResult.Message = String.Format(Messages.MSG_CMN_W001, "行政考核策略", "新建");
                 }
                 else
@@ -364,7 +364,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                     trConn.Commit();
                     trConn.Disconnect();
 
-                    trResult.Status = ServiceResultStatus.SUCCESS;
+                    trResult.Status = ServiceResultStatus.Success;
                     trResult.Message = String.Format(Messages.MSG_CMN_I001, "行政考核策略", "新建");
                 }
                 return trResult;
@@ -378,7 +378,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                 }
 
                 trResult.Exception = ae;
-                trResult.Status = ServiceResultStatus.EXCEPTION;
+                trResult.Status = ServiceResultStatus.Exception;
                 return trResult;
             }
         }
@@ -392,7 +392,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
         {
             int iResult = 0;
             IDBTransaction trConn = ClsDbFactory.CreateDBTransaction(
-                DataBaseType.ORACLE, DataManager.ConnectionString);
+                DataBaseType.Oracle, DataManager.ConnectionString);
             var trResult = new ServiceResultEntity();
 
             try
@@ -435,12 +435,12 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                 };
                 iResult = trConn.ExecuteNonQuery(sSqlString.ToString(), inParam);
                 // Zero rows updated means the rule is missing or was changed by someone else since
-                // it was read. The result is FAILURE with a rollback.
+                // it was read. The result is ConcurrencyError with a rollback.
                 if (iResult == 0)
                 {
                     trConn.Rollback();
                     trConn.Disconnect();
-                    trResult.Status = ServiceResultStatus.FAILURE;
+                    trResult.Status = ServiceResultStatus.ConcurrencyError;
                     trResult.Message = String.Format(Messages.MSG_CMN_W001, "行政考核策略", "修改");
                 }
                 else
@@ -449,7 +449,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                     trConn.Commit();
                     trConn.Disconnect();
 
-                    trResult.Status = ServiceResultStatus.SUCCESS;
+                    trResult.Status = ServiceResultStatus.Success;
                     trResult.Message = String.Format(Messages.MSG_CMN_I001, "行政考核策略", "修改");
 
                 }
@@ -464,7 +464,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                 }
 
                 trResult.Exception = ae;
-                trResult.Status = ServiceResultStatus.EXCEPTION;
+                trResult.Status = ServiceResultStatus.Exception;
                 return trResult;
             }
         }
@@ -546,7 +546,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
         {
             int iResult = 0;
             IDBTransaction trConn = ClsDbFactory.CreateDBTransaction(
-                DataBaseType.ORACLE, DataManager.ConnectionString);
+                DataBaseType.Oracle, DataManager.ConnectionString);
             var trResult = new ServiceResultEntity();
 
             try
@@ -555,7 +555,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                 trConn.Connect();
                 //1.2 审批校验
                 if (dfEntity.AuditStatus ==
-                Convert.ToInt32(AuditStatus.AUDIT_OK))
+                Convert.ToInt32(AuditStatus.Approved))
                 {
                     // Validation runs only when approving. Any other AuditStatus value, such as a
                     // rejection, goes straight to the update.
@@ -564,10 +564,10 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                     {
                         trConn.Rollback();
                         trConn.Disconnect();
-                        // Validation failures are reported as OTHER, with the numeric code copied
+                        // Validation failures are reported as Warning, with the numeric code copied
                         // into OtherStatus so callers can tell -999 from -998. Any other non-zero
                         // code would leave Message unset.
-                        trResult.Status = ServiceResultStatus.OTHER;
+                        trResult.Status = ServiceResultStatus.Warning;
                         trResult.OtherStatus = iResult;
                         if (iResult == -999)
                         {
@@ -587,7 +587,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                 //1.4 SQL Statement
                 var sSqlString = new StringBuilder();
                 // The OPTimeStamp guard means a rule edited after it was loaded cannot be approved
-                // until it is reloaded. Such an attempt returns FAILURE.
+                // until it is reloaded. Such an attempt returns ConcurrencyError.
                 sSqlString.Append(@"Update TP_TAT_Administration
                                Set AuditStatus=:AuditStatus,
                                    Auditor=:Auditor,
@@ -615,7 +615,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                 {
                     trConn.Rollback();
                     trConn.Disconnect();
-                    trResult.Status = ServiceResultStatus.FAILURE;
+                    trResult.Status = ServiceResultStatus.ConcurrencyError;
                     trResult.Message = String.Format(Messages.MSG_CMN_W001, "行政考核策略", "审批");
                 }
                 else
@@ -624,7 +624,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                     trConn.Commit();
                     trConn.Disconnect();
 
-                    trResult.Status = ServiceResultStatus.SUCCESS;
+                    trResult.Status = ServiceResultStatus.Success;
                     trResult.Message = String.Format(Messages.MSG_CMN_I001, "行政考核策略", "审批");
                 }
                 return trResult;
@@ -638,7 +638,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                 }
 
                 trResult.Exception = ae;
-                trResult.Status = ServiceResultStatus.EXCEPTION;
+                trResult.Status = ServiceResultStatus.Exception;
                 return trResult;
             }
         }
@@ -653,7 +653,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
         {
             int iResult = 0;
             IDBTransaction trConn = ClsDbFactory.CreateDBTransaction(
-                DataBaseType.ORACLE, DataManager.ConnectionString);
+                DataBaseType.Oracle, DataManager.ConnectionString);
             var trResult = new ServiceResultEntity();
 
             try
@@ -677,14 +677,14 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                     dfEntity.OPTimeStamp, ParameterDirection.Input)
                 };
                 iResult = trConn.ExecuteNonQuery(sSqlString.ToString(), udpParam);
-                // A timestamp or ID mismatch stops here with FAILURE, before any detail rows are
+                // A timestamp or ID mismatch stops here with ConcurrencyError, before any detail rows are
                 // deleted.
                 if (iResult == 0)
                 {
                     trConn.Rollback();
                     trConn.Disconnect();
 
-                    trResult.Status = ServiceResultStatus.FAILURE;
+                    trResult.Status = ServiceResultStatus.ConcurrencyError;
                     trResult.Message = String.Format(Messages.MSG_CMN_W001, "行政考核策略", "停用");
                     return trResult;
                 }
@@ -705,7 +705,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                 trConn.Commit();
                 trConn.Disconnect();
 
-                trResult.Status = ServiceResultStatus.SUCCESS;
+                trResult.Status = ServiceResultStatus.Success;
                 trResult.Message = String.Format(Messages.MSG_CMN_I001, "行政考核策略", "停用");
                 return trResult;
             }
@@ -718,7 +718,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                 }
 
                 trResult.Exception = ae;
-                trResult.Status = ServiceResultStatus.EXCEPTION;
+                trResult.Status = ServiceResultStatus.Exception;
                 return trResult;
             }
         }

@@ -26,9 +26,9 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
         public static ServiceResultEntity EditQualityDetail(int QualityID, DataSet dsSourse, SUserInfo userInfo)
         {
             // intNum only adds up affected row counts. Success does not depend on it, so a save
-            // that changes nothing still reports Normal.
+            // that changes nothing still reports Success.
             int intNum = 0;
-            IDBTransaction tr = ClsDbFactory.CreateDBTransaction(DataBaseType.ORACLE, DataManager.ConnectionString);
+            IDBTransaction tr = ClsDbFactory.CreateDBTransaction(DataBaseType.Oracle, DataManager.ConnectionString);
             ServiceResultEntity result = new ServiceResultEntity();
             try
             {
@@ -213,7 +213,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                 tr.Commit();
                 tr.Disconnect();
 
-                result.Status = Constant.ServiceResultStatus.Normal;
+                result.Status = Constant.ServiceResultStatus.Success;
                 result.Message = string.Format(Messages.MSG_CMN_I001, "质量考核明细", "保存");
                 return result;
             }
@@ -227,7 +227,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                     tr.Disconnect();
                 }
                 result.Exception = ex;
-                result.Status = Constant.ServiceResultStatus.MyException;
+                result.Status = Constant.ServiceResultStatus.Exception;
                 return result;
             }
         }
@@ -242,7 +242,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
         {
             int intNum = 0;
             int copyNum = 0;
-            IDBTransaction tr = ClsDbFactory.CreateDBTransaction(DataBaseType.ORACLE, DataManager.ConnectionString);
+            IDBTransaction tr = ClsDbFactory.CreateDBTransaction(DataBaseType.Oracle, DataManager.ConnectionString);
             ServiceResultEntity result = new ServiceResultEntity();
             try
             {
@@ -306,7 +306,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                     tr.Rollback();
                     tr.Disconnect();
 
-                    result.Status = Constant.ServiceResultStatus.NotNormalNoFind;
+                    result.Status = Constant.ServiceResultStatus.NoData;
                     result.Message = string.Format(Messages.MSG_CMN_W001, "进度考核策略", "新建");
                 }
                 else
@@ -314,7 +314,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                     tr.Commit();
                     tr.Disconnect();
 
-                    result.Status = Constant.ServiceResultStatus.Normal;
+                    result.Status = Constant.ServiceResultStatus.Success;
                     result.Message = string.Format(Messages.MSG_CMN_I001, "进度考核策略", "新建");
                 }
 
@@ -328,7 +328,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                     tr.Disconnect();
                 }
                 result.Exception = ex;
-                result.Status = Constant.ServiceResultStatus.MyException;
+                result.Status = Constant.ServiceResultStatus.Exception;
                 return result;
             }
         }
@@ -339,7 +339,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
         public static ServiceResultEntity UpdateProgress(ProgressEntity dfEntity, SUserInfo userInfo)
         {
             int intNum = 0;
-            IDBTransaction tr = ClsDbFactory.CreateDBTransaction(DataBaseType.ORACLE, DataManager.ConnectionString);
+            IDBTransaction tr = ClsDbFactory.CreateDBTransaction(DataBaseType.Oracle, DataManager.ConnectionString);
             ServiceResultEntity result = new ServiceResultEntity();
             try
             {
@@ -371,7 +371,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                     tr.Rollback();
                     tr.Disconnect();
 
-                    result.Status = Constant.ServiceResultStatus.SetTimeStampError;
+                    result.Status = Constant.ServiceResultStatus.ConcurrencyError;
                     result.Message = string.Format(Messages.MSG_CMN_W001, "进度考核信息", "修改");
                 }
                 else
@@ -379,7 +379,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                     tr.Commit();
                     tr.Disconnect();
 
-                    result.Status = Constant.ServiceResultStatus.Normal;
+                    result.Status = Constant.ServiceResultStatus.Success;
                     result.Message = string.Format(Messages.MSG_CMN_I001, "进度考核信息", "修改");
                 }
                 return result;
@@ -393,7 +393,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                     tr.Disconnect();
                 }
                 result.Exception = ex;
-                result.Status = Constant.ServiceResultStatus.MyException;
+                result.Status = Constant.ServiceResultStatus.Exception;
                 return result;
             }
         }
@@ -452,15 +452,15 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
         public static ServiceResultEntity AuditProgress(ProgressEntity dfEntity, SUserInfo userInfo)
         {
             int intNum = 0;
-            IDBTransaction tr = ClsDbFactory.CreateDBTransaction(DataBaseType.ORACLE, DataManager.ConnectionString);
+            IDBTransaction tr = ClsDbFactory.CreateDBTransaction(DataBaseType.Oracle, DataManager.ConnectionString);
             ServiceResultEntity result = new ServiceResultEntity();
             try
             {
                 tr.Connect();
 
-                // Rule violations come back as CanNotDo, with the -999 or -998 code in OtherStatus
+                // Rule violations come back as Warning, with the -999 or -998 code in OtherStatus
                 // and a fixed message for the screen.
-                if (dfEntity.AuditStatus == Convert.ToInt32(Constant.AuditStatus.Audited))
+                if (dfEntity.AuditStatus == Convert.ToInt32(Constant.AuditStatus.Approved))
                 {
                     intNum = ValidationProgress(tr, dfEntity, userInfo);
                     if (intNum != 0)
@@ -468,7 +468,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                         tr.Rollback();
                         tr.Disconnect();
 
-                        result.Status = Constant.ServiceResultStatus.CanNotDo;
+                        result.Status = Constant.ServiceResultStatus.Warning;
                         result.OtherStatus = intNum;
                         if (intNum == -999)
                         {
@@ -504,7 +504,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                     tr.Rollback();
                     tr.Disconnect();
 
-                    result.Status = Constant.ServiceResultStatus.SetTimeStampError;
+                    result.Status = Constant.ServiceResultStatus.ConcurrencyError;
                     result.Message = string.Format(Messages.MSG_CMN_W001, "进度考核策略", "审批");
                 }
                 else
@@ -512,7 +512,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                     tr.Commit();
                     tr.Disconnect();
 
-                    result.Status = Constant.ServiceResultStatus.Normal;
+                    result.Status = Constant.ServiceResultStatus.Success;
                     result.Message = string.Format(Messages.MSG_CMN_I001, "进度考核策略", "审批");
                 }
                 return result;
@@ -526,7 +526,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                     tr.Disconnect();
                 }
                 result.Exception = ex;
-                result.Status = Constant.ServiceResultStatus.MyException;
+                result.Status = Constant.ServiceResultStatus.Exception;
                 return result;
             }
         }

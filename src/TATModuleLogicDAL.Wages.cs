@@ -121,7 +121,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                 {
                     oracleTrConn.Rollback();
                     oracleTrConn.Disconnect();
-                    serviceResult.Status = ServiceResultStatus.SaveErrWithAlert;
+                    serviceResult.Status = ServiceResultStatus.NoData;
                     serviceResult.Message = string.Format(Messages.MSG_CMN_W001, "工价策略", "新建");
                 }
                 else
@@ -144,7 +144,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                     oracleTrConn.Disconnect();
                 }
                 serviceResult.Exception = ex;
-                serviceResult.Status = ServiceResultStatus.SaveErrWithException;
+                serviceResult.Status = ServiceResultStatus.Exception;
                 return serviceResult;
             }
         }
@@ -200,7 +200,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                 {
                     oracleTrConn.Rollback();
                     oracleTrConn.Disconnect();
-                    serviceResult.Status = ServiceResultStatus.SaveErrWithConcurrency;
+                    serviceResult.Status = ServiceResultStatus.ConcurrencyError;
                     serviceResult.Message = string.Format(Messages.MSG_CMN_W001, "工价策略", "修改");
                 }
                 else
@@ -221,7 +221,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                     oracleTrConn.Disconnect();
                 }
                 serviceResult.Exception = ex;
-                serviceResult.Status = ServiceResultStatus.SaveErrWithException;
+                serviceResult.Status = ServiceResultStatus.Exception;
                 return serviceResult;
             }
         }
@@ -244,7 +244,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                 oracleTrConn.Connect();
 
                 //校验工价策略时间。
-                if (wagesEntity.AuditStatus == Convert.ToInt32(AuditStatus.AuditPass))
+                if (wagesEntity.AuditStatus == Convert.ToInt32(AuditStatus.Approved))
                 {
                     // ValidationWages returns 0 when both checks pass, -999 when the start month
                     // is not after the system settlement month, and -998 when an approved active
@@ -255,7 +255,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                         oracleTrConn.Rollback();
                         oracleTrConn.Disconnect();
 
-                        serviceResult.Status = ServiceResultStatus.Validate;
+                        serviceResult.Status = ServiceResultStatus.Warning;
                         serviceResult.OtherStatus = result;
                         if (result == -999)
                         {
@@ -297,7 +297,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                 {
                     oracleTrConn.Rollback();
                     oracleTrConn.Disconnect();
-                    serviceResult.Status = ServiceResultStatus.SaveErrWithConcurrency;
+                    serviceResult.Status = ServiceResultStatus.ConcurrencyError;
                     serviceResult.Message = string.Format(Messages.MSG_CMN_W001, "工价策略", "审批");
                 }
                 else
@@ -318,7 +318,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                     oracleTrConn.Disconnect();
                 }
                 serviceResult.Exception = ex;
-                serviceResult.Status = ServiceResultStatus.SaveErrWithException;
+                serviceResult.Status = ServiceResultStatus.Exception;
                 return serviceResult;
             }
         }
@@ -359,7 +359,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                 {
                     oracleTrConn.Rollback();
                     oracleTrConn.Disconnect();
-                    serviceResult.Status = ServiceResultStatus.SaveErrWithConcurrency;
+                    serviceResult.Status = ServiceResultStatus.ConcurrencyError;
                     serviceResult.Message = string.Format(Messages.MSG_CMN_W001, "工价策略", "停用");
                     return serviceResult;
                 }
@@ -399,7 +399,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                     oracleTrConn.Disconnect();
                 }
                 serviceResult.Exception = ex;
-                serviceResult.Status = ServiceResultStatus.SaveErrWithException;
+                serviceResult.Status = ServiceResultStatus.Exception;
                 return serviceResult;
             }
         }
@@ -623,7 +623,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                 {
                     oracleTrConn.Rollback();
                     oracleTrConn.Disconnect();
-                    serviceResult.Status = ServiceResultStatus.SaveErrWithAlert;
+                    serviceResult.Status = ServiceResultStatus.NoData;
                     serviceResult.Message = string.Format(Messages.MSG_CMN_W001, "工价策略明细", "新建");
                 }
                 else

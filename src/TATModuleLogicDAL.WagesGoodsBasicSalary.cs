@@ -145,7 +145,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                     trConn.Disconnect();
                 }
                 SeResult.Exception = ex;
-                SeResult.Status = ServiceResultStatus.Fatal;
+                SeResult.Status = ServiceResultStatus.Exception;
                 return SeResult;
             }         
         }
@@ -250,7 +250,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                     trConn.Disconnect();
                 }
                 SeResult.Exception = ex;
-                SeResult.Status = ServiceResultStatus.Fatal;
+                SeResult.Status = ServiceResultStatus.Exception;
                 return SeResult;
             }
         }
@@ -297,13 +297,13 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
 
                 iCmdExec = trConn.ExecuteNonQuery(sbSql.ToString(), sqlPra);
 
-                // Zero rows updated is reported as Updated, which is the signal that the record
+                // Zero rows updated is reported as ConcurrencyError, which is the signal that the record
                 // was changed or removed by someone else.
                 if (iCmdExec == 0)
                 {
                     trConn.Rollback();
                     trConn.Disconnect();
-                    SeResult.Status = ServiceResultStatus.Updated;
+                    SeResult.Status = ServiceResultStatus.ConcurrencyError;
                     SeResult.Message = string.Format(Messages.MSG_CMN_W001, "基本工资策略", "修改");
                     return SeResult;
                 }
@@ -322,7 +322,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                     trConn.Disconnect();
                 }
                 SeResult.Exception = ex;
-                SeResult.Status = ServiceResultStatus.Fatal;
+                SeResult.Status = ServiceResultStatus.Exception;
                 return SeResult;
             }
         }
@@ -368,7 +368,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                 {
                     trConn.Rollback();
                     trConn.Disconnect();
-                    SeResult.Status = ServiceResultStatus.Updated;
+                    SeResult.Status = ServiceResultStatus.ConcurrencyError;
                     SeResult.Message = string.Format(Messages.MSG_CMN_W001, "基本工资策略", "停用");
                     return SeResult;
                 }
@@ -402,7 +402,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                     trConn.Disconnect();
                 }
                 SeResult.Exception = ex;
-                SeResult.Status = ServiceResultStatus.Fatal;
+                SeResult.Status = ServiceResultStatus.Exception;
                 return SeResult;
             }
         }
@@ -498,10 +498,10 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                 trConn.Connect();
 
                 #region 审批验证
-                // Validation runs only when the requested status equals the Approval value. Any
+                // Validation runs only when the requested status equals the Approved value. Any
                 // other status change skips both checks and goes straight to the update.
                 if (dfEntity.AuditStatus ==
-                                System.Convert.ToInt32(AuditStatus.Approval))
+                                System.Convert.ToInt32(AuditStatus.Approved))
                 {
                     // The validation reads run inside the same transaction as the later update, so
                     // they see this connection's view of the data.
@@ -514,7 +514,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                         trConn.Rollback();
                         trConn.Disconnect();
 
-                        SeResult.Status = ServiceResultStatus.Validataion;
+                        SeResult.Status = ServiceResultStatus.Warning;
                         SeResult.OtherStatus = iCmdExec;
                         if (iCmdExec == -999)
                         {
@@ -558,7 +558,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                 {
                     trConn.Rollback();
                     trConn.Disconnect();
-                    SeResult.Status = ServiceResultStatus.Updated;
+                    SeResult.Status = ServiceResultStatus.ConcurrencyError;
                     SeResult.Message = string.Format(Messages.MSG_CMN_W001, "基本工资策略", "审批");
                     return SeResult;
                 }
@@ -577,7 +577,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                     trConn.Disconnect();
                 }
                 SeResult.Exception = ex;
-                SeResult.Status = ServiceResultStatus.Fatal;
+                SeResult.Status = ServiceResultStatus.Exception;
                 return SeResult;
             }
         }

@@ -127,7 +127,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic.Tests
             policy.OPTimeStamp = stale;
             ServiceResultEntity result = TATModuleLogicDAL.EditManagerSalary(policy, Managers(policy.ManagerSalaryID, 4), User);
 
-            Assert.Equal(ServiceResultStatus.OPTimeStampError, result.Status);
+            Assert.Equal(ServiceResultStatus.ConcurrencyError, result.Status);
             Assert.Equal(1, Single(TATModuleLogic.GetManagersById(policy.ManagerSalaryID).Data.Tables[0]).Field<int>("StaffID"));
         }
 
@@ -145,20 +145,20 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic.Tests
             AddMembers(policy.ManagerSalaryID, ManagersID(policy.ManagerSalaryID, 1), 2);
 
             ServiceResultEntity alone = TATModuleLogicDAL.EditManagers(policy.ManagerSalaryID, Managers(policy.ManagerSalaryID, 2), User, null);
-            Assert.Equal(ServiceResultStatus.VALIDATIONFAILED, alone.Status);
+            Assert.Equal(ServiceResultStatus.Warning, alone.Status);
             Assert.Equal("李四已经是其他组内成员，不可设置为管理者.", alone.Message);
 
             // A caller's own transaction is refused too, and left open for the caller to end.
             IDBTransaction shared = ClsDbFactory.CreateDBTransaction(DataBaseType.Oracle, DataManager.ConnectionString);
             shared.Connect();
-            Assert.Equal(ServiceResultStatus.VALIDATIONFAILED, TATModuleLogicDAL.EditManagers(policy.ManagerSalaryID, Managers(policy.ManagerSalaryID, 2), User, shared).Status);
+            Assert.Equal(ServiceResultStatus.Warning, TATModuleLogicDAL.EditManagers(policy.ManagerSalaryID, Managers(policy.ManagerSalaryID, 2), User, shared).Status);
             Assert.Equal(ConnectionState.Open, shared.ConnState);
             shared.Rollback();
             shared.Disconnect();
 
             policy.ManagerSalaryName = "改名不留";
             ServiceResultEntity edited = TATModuleLogicDAL.EditManagerSalary(policy, Managers(policy.ManagerSalaryID, 3, 2), User);
-            Assert.Equal(ServiceResultStatus.VALIDATIONFAILED, edited.Status);
+            Assert.Equal(ServiceResultStatus.Warning, edited.Status);
             Assert.Equal("李四已经是其他组内成员，不可设置为管理者.", edited.Message);
             Assert.Equal("成员不可为组长", Read("成员不可为组长").ManagerSalaryName);
             Assert.Equal(1, TATModuleLogic.GetManagersById(policy.ManagerSalaryID).Data.Tables[0].Rows.Count);
@@ -169,7 +169,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic.Tests
             AddMembers(next, 1000, 4);
             ServiceResultEntity added = TATModuleLogicDAL.AddManagerSalary(
                 new ManagerSalaryEntity { ManagerSalaryName = "新组", BeginAccountMonth = Month, AuditStatus = 0 }, Managers(0, 4), User);
-            Assert.Equal(ServiceResultStatus.VALIDATIONFAILED, added.Status);
+            Assert.Equal(ServiceResultStatus.Warning, added.Status);
             Assert.Equal("赵六已经是其他组内成员，不可设置为管理者.", added.Message);
             Assert.Equal(ServiceResultStatus.NoData, TATModuleLogic.GetManagerSalary(new ManagerSalaryEntity { ManagerSalaryName = "新组" }, User).Status);
             Assert.Equal(open, OpenTransactions());
@@ -182,7 +182,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic.Tests
 
             ServiceResultEntity result = AddMembers(policy.ManagerSalaryID, ManagersID(policy.ManagerSalaryID, 1), 2, 4);
 
-            Assert.Equal(ServiceResultStatus.VALIDATIONFAILED, result.Status);
+            Assert.Equal(ServiceResultStatus.Warning, result.Status);
             Assert.Equal("赵六已经是管理者，不可加入其他组内.", result.Message);
             Assert.Equal(0, TATModuleLogic.GetMembers(ManagersID(policy.ManagerSalaryID, 1)).Data.Tables[0].Rows.Count);
         }

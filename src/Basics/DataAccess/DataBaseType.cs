@@ -5,7 +5,6 @@ namespace Brisalin.LANLEVO.PRD.Basics.DataAccess
     /// </summary>
     public enum DataBaseType
     {
-        Oracle,
-        ORACLE = Oracle
+        Oracle
     }
 }
