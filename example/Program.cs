@@ -3,7 +3,6 @@
 using System;
 using System.Data;
 using System.Linq;
-using System.Reflection;
 using Brisalin.LANLEVO.PRD.Basics.BaseResources.Constant;
 using Brisalin.LANLEVO.PRD.Service.DataModels;
 using Brisalin.LANLEVO.PRD.Service.TATModuleLogic;
@@ -42,9 +41,6 @@ foreach (DataRow row in ((DataSet)saved.Result).Tables[1].Rows)
 
 static void Print(string call, ServiceResultEntity result, DataSet data)
 {
-    // The statuses have several names for one outcome; the first declared one is printed.
-    string status = typeof(ServiceResultStatus).GetFields(BindingFlags.Public | BindingFlags.Static)
-        .First(field => (ServiceResultStatus)field.GetValue(null) == result.Status).Name;
     string rows = data == null ? "" : "rows " + string.Join("/", data.Tables.Cast<DataTable>().Select(t => t.Rows.Count));
-    Console.WriteLine($"{call}: {status} {result.Message}{rows} {result.Exception?.Message}".TrimEnd());
+    Console.WriteLine($"{call}: {result.Status} {result.Message}{rows} {result.Exception?.Message}".TrimEnd());
 }
