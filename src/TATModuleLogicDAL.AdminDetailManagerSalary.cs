@@ -131,7 +131,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                 trConn.Disconnect();
 
                 resultEntity.Status = ServiceResultStatus.Success;
-                resultEntity.Message = string.Format(Brisalin.LANLEVO.PRD.Basics.BaseResources.Messages.MSG_CMN_I001, "行政考核明细", "保存");
+                resultEntity.Message = string.Format(Messages.MSG_CMN_I001, "行政考核明细", "保存");
 
                 return resultEntity;
             }
@@ -153,7 +153,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
         /// <summary>
         /// 新建管理岗位工资策略
         /// </summary>
-        public static ServiceResultEntity AddManagerSalary(ManagerSalaryEntity msEntity, System.Data.DataSet dsDetail, SUserInfo userInfo)
+        public static ServiceResultEntity AddManagerSalary(ManagerSalaryEntity msEntity, DataSet dsDetail, SUserInfo userInfo)
         {
             // Creates a policy header. When CopyId is 0, it then applies the detail DataSet.
             // Otherwise it copies every manager, and that manager's members, from the policy with
@@ -176,7 +176,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                 // used as the foreign key on the manager and member rows inserted below. A
                 // sequence value consumed here is not handed back when the transaction rolls back.
                 sbSql.Append("select SEQ_TAT_ManagerSalary_ID.nextval from dual");
-                int ManagerSalaryId = System.Convert.ToInt32(trConn.GetSqlResultToStr(sbSql.ToString(), null));
+                int ManagerSalaryId = Convert.ToInt32(trConn.GetSqlResultToStr(sbSql.ToString(), null));
 
                 sbSql.Clear();
                 sbSql.Append(@"Insert into TP_TAT_ManagerSalary
@@ -228,7 +228,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                         //插入管理岗位工资主表数据
                         sbSql.Clear();
                         sbSql.Append("select SEQ_TAT_Managers_ManagersID.nextval from dual");
-                        int ManagersId = System.Convert.ToInt32(trConn.GetSqlResultToStr(sbSql.ToString(), null));
+                        int ManagersId = Convert.ToInt32(trConn.GetSqlResultToStr(sbSql.ToString(), null));
 
                         sbSql.Clear();
                         sbSql.Append(@"Insert into TP_TAT_Managers
@@ -307,7 +307,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
         /// <summary>
         /// 修改管理岗位工资策略
         /// </summary>
-        public static ServiceResultEntity EditManagerSalary(ManagerSalaryEntity msEntity, System.Data.DataSet dsDetail, SUserInfo userInfo)
+        public static ServiceResultEntity EditManagerSalary(ManagerSalaryEntity msEntity, DataSet dsDetail, SUserInfo userInfo)
         {
             // Updates the header with an optimistic lock on OPTimeStamp, then applies detail
             // changes through EditManagers in the same transaction.
@@ -343,7 +343,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                 iRslt = trConn.ExecuteNonQuery(sbSql.ToString(), oraParam);
 
                 //编辑管理岗位工资数据
-                ServiceResultEntity managers = EditManagers(System.Convert.ToInt32(msEntity.ManagerSalaryID), dsDetail, userInfo, trConn);
+                ServiceResultEntity managers = EditManagers(Convert.ToInt32(msEntity.ManagerSalaryID), dsDetail, userInfo, trConn);
                 if (managers.Status == ServiceResultStatus.Warning)
                 {
                     trConn.Rollback();
@@ -400,7 +400,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                 trConn.Connect();
 
                 //确认审批状态
-                if (msEntity.AuditStatus == System.Convert.ToInt32(AuditStatus.Approved))
+                if (msEntity.AuditStatus == Convert.ToInt32(AuditStatus.Approved))
                 {
                     // Validation reads inside the same transaction as the update below, so both
                     // the settlement month and the duplicate check see this connection's view of
@@ -428,7 +428,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                 }
 
                 //获得结算月
-                DateTime dtNow = Brisalin.LANLEVO.PRD.Service.CommonModuleLogic.CommonModuleLogic.GetAccountDate(trConn, userInfo);
+                DateTime dtNow = CommonModuleLogic.CommonModuleLogic.GetAccountDate(trConn, userInfo);
 
                 StringBuilder sbSql = new StringBuilder();
 
@@ -496,7 +496,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                 trConn.Connect();
 
                 //获得结算月
-                DateTime dtNow = Brisalin.LANLEVO.PRD.Service.CommonModuleLogic.CommonModuleLogic.GetAccountDate(trConn, userInfo);
+                DateTime dtNow = CommonModuleLogic.CommonModuleLogic.GetAccountDate(trConn, userInfo);
 
                 StringBuilder sbSql = new StringBuilder();
 

@@ -26,7 +26,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
             int otherResult = 0;
             // One transaction spans validation, settlement-month lookup and update, so the checks
             // and the status change read the same connection state.
-            IDBTransaction trConn = ClsDbFactory.CreateDBTransaction(Brisalin.LANLEVO.PRD.Basics.DataAccess.DataBaseType.Oracle, DataManager.ConnectionString);
+            IDBTransaction trConn = ClsDbFactory.CreateDBTransaction(DataBaseType.Oracle, DataManager.ConnectionString);
             ServiceResultEntity rstEntity = new ServiceResultEntity();
 
             try
@@ -146,7 +146,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
         {
             int intResultNum = 0;
             int otherResult = 0;
-            IDBTransaction trConn = ClsDbFactory.CreateDBTransaction(Brisalin.LANLEVO.PRD.Basics.DataAccess.DataBaseType.Oracle, DataManager.ConnectionString);
+            IDBTransaction trConn = ClsDbFactory.CreateDBTransaction(DataBaseType.Oracle, DataManager.ConnectionString);
             ServiceResultEntity rstEntity = new ServiceResultEntity();
 
             // The sequence value, master insert and optional detail copies all share one
@@ -287,7 +287,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
         public static ServiceResultEntity UpdateQuality(QualityEntity dfEntity, SUserInfo userInfo)
         {
             int intResultNum = 0;
-            IDBTransaction trConn = ClsDbFactory.CreateDBTransaction(Brisalin.LANLEVO.PRD.Basics.DataAccess.DataBaseType.Oracle, DataManager.ConnectionString);
+            IDBTransaction trConn = ClsDbFactory.CreateDBTransaction(DataBaseType.Oracle, DataManager.ConnectionString);
             ServiceResultEntity rstEntity = new ServiceResultEntity();
 
             try
@@ -438,7 +438,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
         {
             int intResultNum = 0;
             int otherResult = 0;
-            IDBTransaction trConn = ClsDbFactory.CreateDBTransaction(Brisalin.LANLEVO.PRD.Basics.DataAccess.DataBaseType.Oracle, DataManager.ConnectionString);
+            IDBTransaction trConn = ClsDbFactory.CreateDBTransaction(DataBaseType.Oracle, DataManager.ConnectionString);
             ServiceResultEntity rstEntity = new ServiceResultEntity();
 
             try
@@ -551,7 +551,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
         public static ServiceResultEntity StopQuality(QualityEntity dfEntity, SUserInfo userInfo)
         {
             int intResultNum = 0;
-            IDBTransaction trConn = ClsDbFactory.CreateDBTransaction(Brisalin.LANLEVO.PRD.Basics.DataAccess.DataBaseType.Oracle, DataManager.ConnectionString);
+            IDBTransaction trConn = ClsDbFactory.CreateDBTransaction(DataBaseType.Oracle, DataManager.ConnectionString);
             ServiceResultEntity rstEntity = new ServiceResultEntity();
 
             try

@@ -421,7 +421,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                 // Rollback and disconnect happen only if the connection is still open. A failure
                 // in Connect itself leaves nothing to undo. The exception is then returned in the
                 // result instead of being thrown to the caller.
-                if (oracleTrConn.ConnState == System.Data.ConnectionState.Open)
+                if (oracleTrConn.ConnState == ConnectionState.Open)
                 {
                     oracleTrConn.Rollback();
                     oracleTrConn.Disconnect();
@@ -511,7 +511,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
             }
             catch (Exception ex)
             {
-                if (oracleTrConn.ConnState == System.Data.ConnectionState.Open)
+                if (oracleTrConn.ConnState == ConnectionState.Open)
                 {
                     oracleTrConn.Rollback();
                     oracleTrConn.Disconnect();
@@ -582,7 +582,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                 // the header update below.
                 if (attendanceDetailEntity.CopyId == 0)
                 {
-                    EditAttFinesRules(System.Convert.ToInt32((object)attendanceDetailEntity.AttendanceID),System.Convert.ToInt32((object)attendanceDetailEntity.JobsID), dsDetail, userInfo, oracleTrConn);
+                    EditAttFinesRules(Convert.ToInt32((object)attendanceDetailEntity.AttendanceID),Convert.ToInt32((object)attendanceDetailEntity.JobsID), dsDetail, userInfo, oracleTrConn);
                 }
 
                 // rtn counts only the header update, not the fine-rule changes. Zero means the
@@ -608,7 +608,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
             {
                 // The connection is rolled back only while it is still open. Any error, including
                 // one raised while saving the fine rules, undoes the header update too.
-                if (oracleTrConn.ConnState == System.Data.ConnectionState.Open)
+                if (oracleTrConn.ConnState == ConnectionState.Open)
                 {
                     oracleTrConn.Rollback();
                     oracleTrConn.Disconnect();

@@ -8,6 +8,7 @@ using System.Data.Common;
 using Brisalin.LANLEVO.PRD.Service.DataModels;
 using Brisalin.LANLEVO.PRD.Service.CommonModuleLogic;
 using Brisalin.LANLEVO.PRD.WCF.DataModels;
+using Oracle.DataAccess.Client;
 using Constant = Brisalin.LANLEVO.PRD.Basics.BaseResources.Constant;
 
 namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
@@ -61,16 +62,16 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                         // the parameter list need not match the column list. The update below
                         // lists its parameters in a different order for the same reason.
                         intNum += tr.ExecuteNonQuery(strSql.ToString(),
-                            new Oracle.DataAccess.Client.OracleParameter(":QualityID", Oracle.DataAccess.Client.OracleDbType.Int32, QualityID, ParameterDirection.Input),
-                            new Oracle.DataAccess.Client.OracleParameter(":JobsID", Oracle.DataAccess.Client.OracleDbType.Int32, drGoods["JobsId"], ParameterDirection.Input),
-                            new Oracle.DataAccess.Client.OracleParameter(":GoodsID", Oracle.DataAccess.Client.OracleDbType.Int32, drGoods["GoodsID"], ParameterDirection.Input),
-                            new Oracle.DataAccess.Client.OracleParameter(":ComplianceRate", Oracle.DataAccess.Client.OracleDbType.Double, drGoods["ComplianceRate"], ParameterDirection.Input),
-                            new Oracle.DataAccess.Client.OracleParameter(":IncrementSeed", Oracle.DataAccess.Client.OracleDbType.Double, drGoods["IncrementSeed"], ParameterDirection.Input),
-                            new Oracle.DataAccess.Client.OracleParameter(":IncrementAmount", Oracle.DataAccess.Client.OracleDbType.Double, drGoods["IncrementAmount"], ParameterDirection.Input),
+                            new OracleParameter(":QualityID", OracleDbType.Int32, QualityID, ParameterDirection.Input),
+                            new OracleParameter(":JobsID", OracleDbType.Int32, drGoods["JobsId"], ParameterDirection.Input),
+                            new OracleParameter(":GoodsID", OracleDbType.Int32, drGoods["GoodsID"], ParameterDirection.Input),
+                            new OracleParameter(":ComplianceRate", OracleDbType.Double, drGoods["ComplianceRate"], ParameterDirection.Input),
+                            new OracleParameter(":IncrementSeed", OracleDbType.Double, drGoods["IncrementSeed"], ParameterDirection.Input),
+                            new OracleParameter(":IncrementAmount", OracleDbType.Double, drGoods["IncrementAmount"], ParameterDirection.Input),
 
-                            new Oracle.DataAccess.Client.OracleParameter(":AccountID", Oracle.DataAccess.Client.OracleDbType.Int32, userInfo.AccountID, ParameterDirection.Input),
-                            new Oracle.DataAccess.Client.OracleParameter(":CreateUserID", Oracle.DataAccess.Client.OracleDbType.Int32, userInfo.UserID, ParameterDirection.Input),
-                            new Oracle.DataAccess.Client.OracleParameter(":UpdateUserID", Oracle.DataAccess.Client.OracleDbType.Int32, userInfo.UserID, ParameterDirection.Input)
+                            new OracleParameter(":AccountID", OracleDbType.Int32, userInfo.AccountID, ParameterDirection.Input),
+                            new OracleParameter(":CreateUserID", OracleDbType.Int32, userInfo.UserID, ParameterDirection.Input),
+                            new OracleParameter(":UpdateUserID", OracleDbType.Int32, userInfo.UserID, ParameterDirection.Input)
                             );
                     }
                     else if (DataRowState.Modified == drGoods.RowState)
@@ -88,14 +89,14 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                                            UpdateUserID = :UpdateUserID
                                        Where QualityID = :QualityID and JobsID = :JobsID and  GoodsID = :GoodsID");
                         intNum += tr.ExecuteNonQuery(strSql.ToString(),
-                            new Oracle.DataAccess.Client.OracleParameter(":ComplianceRate", Oracle.DataAccess.Client.OracleDbType.Double, drGoods["ComplianceRate"], ParameterDirection.Input),
-                            new Oracle.DataAccess.Client.OracleParameter(":IncrementSeed", Oracle.DataAccess.Client.OracleDbType.Double, drGoods["IncrementSeed"], ParameterDirection.Input),
-                            new Oracle.DataAccess.Client.OracleParameter(":IncrementAmount", Oracle.DataAccess.Client.OracleDbType.Double, drGoods["IncrementAmount"], ParameterDirection.Input),
+                            new OracleParameter(":ComplianceRate", OracleDbType.Double, drGoods["ComplianceRate"], ParameterDirection.Input),
+                            new OracleParameter(":IncrementSeed", OracleDbType.Double, drGoods["IncrementSeed"], ParameterDirection.Input),
+                            new OracleParameter(":IncrementAmount", OracleDbType.Double, drGoods["IncrementAmount"], ParameterDirection.Input),
 
-                            new Oracle.DataAccess.Client.OracleParameter(":UpdateUserID", Oracle.DataAccess.Client.OracleDbType.Int32, userInfo.UserID, ParameterDirection.Input),
-                            new Oracle.DataAccess.Client.OracleParameter(":QualityID", Oracle.DataAccess.Client.OracleDbType.Int32, QualityID, ParameterDirection.Input),
-                            new Oracle.DataAccess.Client.OracleParameter(":GoodsID", Oracle.DataAccess.Client.OracleDbType.Int32, drGoods["GoodsID"], ParameterDirection.Input),
-                            new Oracle.DataAccess.Client.OracleParameter(":JobsID", Oracle.DataAccess.Client.OracleDbType.Int32, drGoods["JobsId"], ParameterDirection.Input)
+                            new OracleParameter(":UpdateUserID", OracleDbType.Int32, userInfo.UserID, ParameterDirection.Input),
+                            new OracleParameter(":QualityID", OracleDbType.Int32, QualityID, ParameterDirection.Input),
+                            new OracleParameter(":GoodsID", OracleDbType.Int32, drGoods["GoodsID"], ParameterDirection.Input),
+                            new OracleParameter(":JobsID", OracleDbType.Int32, drGoods["JobsId"], ParameterDirection.Input)
                             );
                     }
                     else if (DataRowState.Deleted == drGoods.RowState)
@@ -110,9 +111,9 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                                        and JobsID = :JobsID
                                        ");
                         intNum += tr.ExecuteNonQuery(strSql.ToString(),
-                            new Oracle.DataAccess.Client.OracleParameter(":QualityID", Oracle.DataAccess.Client.OracleDbType.Int32, QualityID, ParameterDirection.Input),
-                            new Oracle.DataAccess.Client.OracleParameter(":GoodsID", Oracle.DataAccess.Client.OracleDbType.Int32, drGoods["GoodsID", DataRowVersion.Original], ParameterDirection.Input),
-                            new Oracle.DataAccess.Client.OracleParameter(":JobsID", Oracle.DataAccess.Client.OracleDbType.Int32, drGoods["JobsId", DataRowVersion.Original], ParameterDirection.Input)
+                            new OracleParameter(":QualityID", OracleDbType.Int32, QualityID, ParameterDirection.Input),
+                            new OracleParameter(":GoodsID", OracleDbType.Int32, drGoods["GoodsID", DataRowVersion.Original], ParameterDirection.Input),
+                            new OracleParameter(":JobsID", OracleDbType.Int32, drGoods["JobsId", DataRowVersion.Original], ParameterDirection.Input)
                             );
                     }
                 }
@@ -147,14 +148,14 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                                        Values(:QualityID,:JobsID,:BaseAmount,
                                             :IsEnd,:AccountID,:CreateUserID,:UpdateUserID)");
                         intNum += tr.ExecuteNonQuery(strSql.ToString(),
-                            new Oracle.DataAccess.Client.OracleParameter(":QualityID", Oracle.DataAccess.Client.OracleDbType.Int32, QualityID, ParameterDirection.Input),
-                            new Oracle.DataAccess.Client.OracleParameter(":JobsID", Oracle.DataAccess.Client.OracleDbType.Int32, drProc["JobsId"], ParameterDirection.Input),
-                            new Oracle.DataAccess.Client.OracleParameter(":BaseAmount", Oracle.DataAccess.Client.OracleDbType.Double, drProc["BaseAmount"], ParameterDirection.Input),
-                            new Oracle.DataAccess.Client.OracleParameter(":IsEnd", Oracle.DataAccess.Client.OracleDbType.Int32, drProc["IsEnd"], ParameterDirection.Input),
+                            new OracleParameter(":QualityID", OracleDbType.Int32, QualityID, ParameterDirection.Input),
+                            new OracleParameter(":JobsID", OracleDbType.Int32, drProc["JobsId"], ParameterDirection.Input),
+                            new OracleParameter(":BaseAmount", OracleDbType.Double, drProc["BaseAmount"], ParameterDirection.Input),
+                            new OracleParameter(":IsEnd", OracleDbType.Int32, drProc["IsEnd"], ParameterDirection.Input),
 
-                            new Oracle.DataAccess.Client.OracleParameter(":AccountID", Oracle.DataAccess.Client.OracleDbType.Int32, userInfo.AccountID, ParameterDirection.Input),
-                            new Oracle.DataAccess.Client.OracleParameter(":CreateUserID", Oracle.DataAccess.Client.OracleDbType.Int32, userInfo.UserID, ParameterDirection.Input),
-                            new Oracle.DataAccess.Client.OracleParameter(":UpdateUserID", Oracle.DataAccess.Client.OracleDbType.Int32, userInfo.UserID, ParameterDirection.Input)
+                            new OracleParameter(":AccountID", OracleDbType.Int32, userInfo.AccountID, ParameterDirection.Input),
+                            new OracleParameter(":CreateUserID", OracleDbType.Int32, userInfo.UserID, ParameterDirection.Input),
+                            new OracleParameter(":UpdateUserID", OracleDbType.Int32, userInfo.UserID, ParameterDirection.Input)
                             );
                     }
                     else if (DataRowState.Modified == drProc.RowState)
@@ -176,12 +177,12 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                                            UpdateUserID = :UpdateUserID
                                        Where QualityID = :QualityID and JobsID = :JobsID ");
                         intNum += tr.ExecuteNonQuery(strSql.ToString(),
-                            new Oracle.DataAccess.Client.OracleParameter(":BaseAmount", Oracle.DataAccess.Client.OracleDbType.Double, drProc["BaseAmount"], ParameterDirection.Input),
-                            new Oracle.DataAccess.Client.OracleParameter(":IsEnd", Oracle.DataAccess.Client.OracleDbType.Int32, drProc["IsEnd"], ParameterDirection.Input),
+                            new OracleParameter(":BaseAmount", OracleDbType.Double, drProc["BaseAmount"], ParameterDirection.Input),
+                            new OracleParameter(":IsEnd", OracleDbType.Int32, drProc["IsEnd"], ParameterDirection.Input),
 
-                            new Oracle.DataAccess.Client.OracleParameter(":UpdateUserID", Oracle.DataAccess.Client.OracleDbType.Int32, userInfo.UserID, ParameterDirection.Input),
-                            new Oracle.DataAccess.Client.OracleParameter(":QualityID", Oracle.DataAccess.Client.OracleDbType.Int32, QualityID, ParameterDirection.Input),
-                            new Oracle.DataAccess.Client.OracleParameter(":JobsID", Oracle.DataAccess.Client.OracleDbType.Int32, drProc["JobsId"], ParameterDirection.Input)
+                            new OracleParameter(":UpdateUserID", OracleDbType.Int32, userInfo.UserID, ParameterDirection.Input),
+                            new OracleParameter(":QualityID", OracleDbType.Int32, QualityID, ParameterDirection.Input),
+                            new OracleParameter(":JobsID", OracleDbType.Int32, drProc["JobsId"], ParameterDirection.Input)
                             );
                     }
                     else if (DataRowState.Deleted == drProc.RowState)
@@ -194,16 +195,16 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                         // QualityID and JobsID, so no goods rows are left pointing at a step that
                         // no longer exists.
                         intNum += tr.ExecuteNonQuery(strSql.ToString(),
-                            new Oracle.DataAccess.Client.OracleParameter(":QualityID", Oracle.DataAccess.Client.OracleDbType.Int32, QualityID, ParameterDirection.Input),
-                            new Oracle.DataAccess.Client.OracleParameter(":JobsID", Oracle.DataAccess.Client.OracleDbType.Int32, drProc["JobsId", DataRowVersion.Original], ParameterDirection.Input)
+                            new OracleParameter(":QualityID", OracleDbType.Int32, QualityID, ParameterDirection.Input),
+                            new OracleParameter(":JobsID", OracleDbType.Int32, drProc["JobsId", DataRowVersion.Original], ParameterDirection.Input)
                             );
                         strSql.Clear();
                         strSql.Append(@"Delete From TP_TAT_QualityGoodsDetail
                                        Where QualityID = :QualityID 
                                        and JobsID = :JobsID");
                         intNum += tr.ExecuteNonQuery(strSql.ToString(),
-                            new Oracle.DataAccess.Client.OracleParameter(":QualityID", Oracle.DataAccess.Client.OracleDbType.Int32, QualityID, ParameterDirection.Input),
-                            new Oracle.DataAccess.Client.OracleParameter(":JobsID", Oracle.DataAccess.Client.OracleDbType.Int32, drProc["JobsId", DataRowVersion.Original], ParameterDirection.Input)
+                            new OracleParameter(":QualityID", OracleDbType.Int32, QualityID, ParameterDirection.Input),
+                            new OracleParameter(":JobsID", OracleDbType.Int32, drProc["JobsId", DataRowVersion.Original], ParameterDirection.Input)
                             );
                     }
                 }
@@ -267,17 +268,17 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                                 :SalaryType,:BeginAccountMonth,:Remarks,
                                 :AuditStatus,:AccountID,:CreateUserID,:UpdateUserID)");
                 intNum = tr.ExecuteNonQuery(strSql.ToString(),
-                    new Oracle.DataAccess.Client.OracleParameter(":ProgressID", Oracle.DataAccess.Client.OracleDbType.Int32, intProgressID, ParameterDirection.Input),
-                    new Oracle.DataAccess.Client.OracleParameter(":ProgressName", Oracle.DataAccess.Client.OracleDbType.Varchar2, dfEntity.ProgressName, ParameterDirection.Input),
-                    new Oracle.DataAccess.Client.OracleParameter(":SalaryType", Oracle.DataAccess.Client.OracleDbType.Int32, dfEntity.SalaryType, ParameterDirection.Input),
+                    new OracleParameter(":ProgressID", OracleDbType.Int32, intProgressID, ParameterDirection.Input),
+                    new OracleParameter(":ProgressName", OracleDbType.Varchar2, dfEntity.ProgressName, ParameterDirection.Input),
+                    new OracleParameter(":SalaryType", OracleDbType.Int32, dfEntity.SalaryType, ParameterDirection.Input),
 
-                    new Oracle.DataAccess.Client.OracleParameter(":BeginAccountMonth", Oracle.DataAccess.Client.OracleDbType.Date, dfEntity.BeginAccountMonthStart, ParameterDirection.Input),
-                    new Oracle.DataAccess.Client.OracleParameter(":Remarks", Oracle.DataAccess.Client.OracleDbType.Varchar2, dfEntity.Remarks, ParameterDirection.Input),
+                    new OracleParameter(":BeginAccountMonth", OracleDbType.Date, dfEntity.BeginAccountMonthStart, ParameterDirection.Input),
+                    new OracleParameter(":Remarks", OracleDbType.Varchar2, dfEntity.Remarks, ParameterDirection.Input),
 
-                    new Oracle.DataAccess.Client.OracleParameter(":AuditStatus", Oracle.DataAccess.Client.OracleDbType.Int32, dfEntity.AuditStatus, ParameterDirection.Input),
-                    new Oracle.DataAccess.Client.OracleParameter(":AccountID", Oracle.DataAccess.Client.OracleDbType.Int32, userInfo.AccountID, ParameterDirection.Input),
-                    new Oracle.DataAccess.Client.OracleParameter(":CreateUserID", Oracle.DataAccess.Client.OracleDbType.Int32, userInfo.UserID, ParameterDirection.Input),
-                    new Oracle.DataAccess.Client.OracleParameter(":UpdateUserID", Oracle.DataAccess.Client.OracleDbType.Int32, userInfo.UserID, ParameterDirection.Input)
+                    new OracleParameter(":AuditStatus", OracleDbType.Int32, dfEntity.AuditStatus, ParameterDirection.Input),
+                    new OracleParameter(":AccountID", OracleDbType.Int32, userInfo.AccountID, ParameterDirection.Input),
+                    new OracleParameter(":CreateUserID", OracleDbType.Int32, userInfo.UserID, ParameterDirection.Input),
+                    new OracleParameter(":UpdateUserID", OracleDbType.Int32, userInfo.UserID, ParameterDirection.Input)
                     );
 
                 // A CopyId of 0 means start with no details. Copying from an ID that has no
@@ -292,10 +293,10 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                                 AccountID,:CreateUserID,:UpdateUserID
                                From TP_TAT_ProgressDetail Where ProgressID = :CopyProgressID");
                     copyNum = tr.ExecuteNonQuery(strSql.ToString(),
-                        new Oracle.DataAccess.Client.OracleParameter(":ProgressID", Oracle.DataAccess.Client.OracleDbType.Int32, intProgressID, ParameterDirection.Input),
-                        new Oracle.DataAccess.Client.OracleParameter(":CreateUserID", Oracle.DataAccess.Client.OracleDbType.Int32, userInfo.UserID, ParameterDirection.Input),
-                        new Oracle.DataAccess.Client.OracleParameter(":UpdateUserID", Oracle.DataAccess.Client.OracleDbType.Int32, userInfo.UserID, ParameterDirection.Input),
-                        new Oracle.DataAccess.Client.OracleParameter(":CopyProgressID", Oracle.DataAccess.Client.OracleDbType.Int32, dfEntity.CopyId, ParameterDirection.Input)
+                        new OracleParameter(":ProgressID", OracleDbType.Int32, intProgressID, ParameterDirection.Input),
+                        new OracleParameter(":CreateUserID", OracleDbType.Int32, userInfo.UserID, ParameterDirection.Input),
+                        new OracleParameter(":UpdateUserID", OracleDbType.Int32, userInfo.UserID, ParameterDirection.Input),
+                        new OracleParameter(":CopyProgressID", OracleDbType.Int32, dfEntity.CopyId, ParameterDirection.Input)
                         );
                 }
 
@@ -356,15 +357,15 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                              Where ProgressID=:ProgressID
                                And OPTimeStamp=:OPTimeStamp");
                 intNum = tr.ExecuteNonQuery(strSql.ToString(),
-                    new Oracle.DataAccess.Client.OracleParameter(":ProgressName", Oracle.DataAccess.Client.OracleDbType.Varchar2, dfEntity.ProgressName, ParameterDirection.Input),
-                    new Oracle.DataAccess.Client.OracleParameter(":SalaryType", Oracle.DataAccess.Client.OracleDbType.Int32, dfEntity.SalaryType, ParameterDirection.Input),
+                    new OracleParameter(":ProgressName", OracleDbType.Varchar2, dfEntity.ProgressName, ParameterDirection.Input),
+                    new OracleParameter(":SalaryType", OracleDbType.Int32, dfEntity.SalaryType, ParameterDirection.Input),
 
-                    new Oracle.DataAccess.Client.OracleParameter(":BeginAccountMonth", Oracle.DataAccess.Client.OracleDbType.Date, dfEntity.BeginAccountMonthStart, ParameterDirection.Input),
-                    new Oracle.DataAccess.Client.OracleParameter(":Remarks", Oracle.DataAccess.Client.OracleDbType.Varchar2, dfEntity.Remarks, ParameterDirection.Input),
+                    new OracleParameter(":BeginAccountMonth", OracleDbType.Date, dfEntity.BeginAccountMonthStart, ParameterDirection.Input),
+                    new OracleParameter(":Remarks", OracleDbType.Varchar2, dfEntity.Remarks, ParameterDirection.Input),
 
-                    new Oracle.DataAccess.Client.OracleParameter(":UpdateUserID", Oracle.DataAccess.Client.OracleDbType.Int32, userInfo.UserID, ParameterDirection.Input),
-                    new Oracle.DataAccess.Client.OracleParameter(":ProgressID", Oracle.DataAccess.Client.OracleDbType.Int32, dfEntity.ProgressID, ParameterDirection.Input),
-                    new Oracle.DataAccess.Client.OracleParameter(":OPTimeStamp", Oracle.DataAccess.Client.OracleDbType.TimeStamp, dfEntity.OPTimeStamp, ParameterDirection.Input)
+                    new OracleParameter(":UpdateUserID", OracleDbType.Int32, userInfo.UserID, ParameterDirection.Input),
+                    new OracleParameter(":ProgressID", OracleDbType.Int32, dfEntity.ProgressID, ParameterDirection.Input),
+                    new OracleParameter(":OPTimeStamp", OracleDbType.TimeStamp, dfEntity.OPTimeStamp, ParameterDirection.Input)
                     );
                 if (intNum == 0)
                 {
@@ -410,7 +411,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                            Where SystemDateType = 5
                            and  DateValue >= :BeginAccountMonth");
                 DataTable dtAcctMonth = trConn.GetSqlResultToDt(strSql.ToString(),
-                             new Oracle.DataAccess.Client.OracleParameter(":BeginAccountMonth", Oracle.DataAccess.Client.OracleDbType.Date, dfEntity.BeginAccountMonthStart, ParameterDirection.Input)
+                             new OracleParameter(":BeginAccountMonth", OracleDbType.Date, dfEntity.BeginAccountMonthStart, ParameterDirection.Input)
                              );
                 // Any matching row blocks the strategy. For example, with a settled month stored
                 // as March and a requested start in February or March, the result is -999.
@@ -427,9 +428,9 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                            and AuditStatus = 1
                            and ValueFlag = 1");
                 DataTable dtPro = trConn.GetSqlResultToDt(strSql.ToString(),
-                            new Oracle.DataAccess.Client.OracleParameter(":SalaryType", Oracle.DataAccess.Client.OracleDbType.Int32, dfEntity.SalaryType, ParameterDirection.Input),
-                            new Oracle.DataAccess.Client.OracleParameter(":BeginAccountMonth", Oracle.DataAccess.Client.OracleDbType.Date, dfEntity.BeginAccountMonthStart, ParameterDirection.Input),
-                            new Oracle.DataAccess.Client.OracleParameter(":AccountID", Oracle.DataAccess.Client.OracleDbType.Int32, userInfo.AccountID, ParameterDirection.Input)
+                            new OracleParameter(":SalaryType", OracleDbType.Int32, dfEntity.SalaryType, ParameterDirection.Input),
+                            new OracleParameter(":BeginAccountMonth", OracleDbType.Date, dfEntity.BeginAccountMonthStart, ParameterDirection.Input),
+                            new OracleParameter(":AccountID", OracleDbType.Int32, userInfo.AccountID, ParameterDirection.Input)
                             );
                 if (dtPro.Rows.Count != 0)
                 {
@@ -492,12 +493,12 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                              Where ProgressID=:ProgressID
                                And OPTimeStamp=:OPTimeStamp");
                 intNum = tr.ExecuteNonQuery(strSql.ToString(),
-                    new Oracle.DataAccess.Client.OracleParameter(":AuditStatus", Oracle.DataAccess.Client.OracleDbType.Int32, dfEntity.AuditStatus, ParameterDirection.Input),
-                    new Oracle.DataAccess.Client.OracleParameter(":Auditor", Oracle.DataAccess.Client.OracleDbType.Int32, userInfo.UserID, ParameterDirection.Input),
-                    new Oracle.DataAccess.Client.OracleParameter(":AuditlDate", Oracle.DataAccess.Client.OracleDbType.Date, AccountDate, ParameterDirection.Input),
+                    new OracleParameter(":AuditStatus", OracleDbType.Int32, dfEntity.AuditStatus, ParameterDirection.Input),
+                    new OracleParameter(":Auditor", OracleDbType.Int32, userInfo.UserID, ParameterDirection.Input),
+                    new OracleParameter(":AuditlDate", OracleDbType.Date, AccountDate, ParameterDirection.Input),
 
-                    new Oracle.DataAccess.Client.OracleParameter(":ProgressID", Oracle.DataAccess.Client.OracleDbType.Int32, dfEntity.ProgressID, ParameterDirection.Input),
-                    new Oracle.DataAccess.Client.OracleParameter(":OPTimeStamp", Oracle.DataAccess.Client.OracleDbType.TimeStamp, dfEntity.OPTimeStamp, ParameterDirection.Input)
+                    new OracleParameter(":ProgressID", OracleDbType.Int32, dfEntity.ProgressID, ParameterDirection.Input),
+                    new OracleParameter(":OPTimeStamp", OracleDbType.TimeStamp, dfEntity.OPTimeStamp, ParameterDirection.Input)
                     );
                 if (intNum == 0)
                 {

@@ -45,7 +45,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                     {
                         // A new row without a GoodsID is skipped silently rather than inserted, so
                         // blank grid lines do not fail the save.
-                        if (dr["GoodsID"]==System.DBNull.Value)
+                        if (dr["GoodsID"]==DBNull.Value)
                         {
                             continue;
                         }
@@ -501,7 +501,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                 // Validation runs only when the requested status equals the Approved value. Any
                 // other status change skips both checks and goes straight to the update.
                 if (dfEntity.AuditStatus ==
-                                System.Convert.ToInt32(AuditStatus.Approved))
+                                Convert.ToInt32(AuditStatus.Approved))
                 {
                     // The validation reads run inside the same transaction as the later update, so
                     // they see this connection's view of the data.
