@@ -343,7 +343,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                 iRslt = trConn.ExecuteNonQuery(sbSql.ToString(), oraParam);
 
                 //编辑管理岗位工资数据
-                ServiceResultEntity managers = EditManagers(Convert.ToInt32(msEntity.ManagerSalaryID), dsDetail, userInfo, trConn);
+                ServiceResultEntity managers = EditManagers(msEntity.ManagerSalaryID, dsDetail, userInfo, trConn);
                 if (managers.Status == ServiceResultStatus.Warning)
                 {
                     trConn.Rollback();

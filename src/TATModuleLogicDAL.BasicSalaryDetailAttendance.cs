@@ -326,7 +326,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
 
                 // The details are saved before the header result is checked, so they share the
                 // transaction and are undone together with the header on a concurrency miss.
-                EditAttendanceDetail(Convert.ToInt32(dfEntity.AttendanceID), dsDetail, userInfo, trConn);
+                EditAttendanceDetail(dfEntity.AttendanceID, dsDetail, userInfo, trConn);
 
                 if (result == 0)
                 {

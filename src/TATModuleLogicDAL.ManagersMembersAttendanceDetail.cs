@@ -582,7 +582,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                 // the header update below.
                 if (attendanceDetailEntity.CopyId == 0)
                 {
-                    EditAttFinesRules(Convert.ToInt32((object)attendanceDetailEntity.AttendanceID),Convert.ToInt32((object)attendanceDetailEntity.JobsID), dsDetail, userInfo, oracleTrConn);
+                    EditAttFinesRules(attendanceDetailEntity.AttendanceID,attendanceDetailEntity.JobsID, dsDetail, userInfo, oracleTrConn);
                 }
 
                 // rtn counts only the header update, not the fine-rule changes. Zero means the

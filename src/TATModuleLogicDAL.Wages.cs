@@ -191,7 +191,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                 #region 更新明细表
                 // The detail rows are written in the same transaction before the master count is
                 // checked, so a concurrency failure rolls them back too.
-                EditWagesDetail(Convert.ToInt32(wagesEntity.WagesID), dsDetail, userInfo, oracleTrConn);
+                EditWagesDetail(wagesEntity.WagesID, dsDetail, userInfo, oracleTrConn);
                 #endregion
                 
                 // Success depends only on the master update count. Detail changes are committed
