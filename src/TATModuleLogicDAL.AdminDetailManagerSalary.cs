@@ -159,7 +159,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
             // Otherwise it copies every manager, and that manager's members, from the policy with
             // id CopyId. Everything runs in one transaction.
             int iRslt = 0;
-            int iALoop = 0;
+            int iCopy = 0;
             IDBTransaction trConn = ClsDbFactory.CreateDBTransaction(DataBaseType.Oracle, DataManager.ConnectionString);
             ServiceResultEntity resultEntity = new ServiceResultEntity();
 
@@ -248,7 +248,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                             new OracleParameter(":CreateUserID",OracleDbType.Int32,userInfo.UserID,ParameterDirection.Input),
                             new OracleParameter(":UpdateUserID",OracleDbType.Int32,userInfo.UserID,ParameterDirection.Input)
                         };
-                        iALoop += trConn.ExecuteNonQuery(sbSql.ToString(), oraManagersParam);
+                        iCopy += trConn.ExecuteNonQuery(sbSql.ToString(), oraManagersParam);
 
                         //插入岗位工资成员表数据
                         sbSql.Clear();
@@ -268,12 +268,12 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                             new OracleParameter(":UpdateUserID",OracleDbType.Int32,userInfo.UserID,ParameterDirection.Input),
                             new OracleParameter(":ForManagersID",OracleDbType.Int32,drManager["ManagersID"],ParameterDirection.Input)
                         };
-                        iALoop += trConn.ExecuteNonQuery(sbSql.ToString(), oraMemberParam);
+                        iCopy += trConn.ExecuteNonQuery(sbSql.ToString(), oraMemberParam);
                     }
                 }
 
                 // Only the header insert count decides between commit and rollback. The counts in
-                // iALoop for copied managers and members never affect the outcome.
+                // iCopy for copied managers and members never affect the outcome.
                 if (iRslt == 0)
                 {
                     trConn.Rollback();

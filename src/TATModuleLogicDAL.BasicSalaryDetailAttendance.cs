@@ -21,23 +21,23 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
         /// <returns>ServiceResultEntity</returns>
         public static ServiceResultEntity EditBasicSalaryDetail(int BasicSalaryID, DataSet dsDetail, SUserInfo userInfo, IDBTransaction oracleTrConn)
         {
-            bool flag = false;
+            bool autoCommit = false;
             try
             {
                 Int32 result = 0;
 
-                // A flag records whether this method created the transaction, because only the
+                // autoCommit records whether this method created the transaction, because only the
                 // owner may connect, commit, roll back and disconnect it.
                 if (oracleTrConn == null)
                 {
                     oracleTrConn = ClsDbFactory.CreateDBTransaction(DataBaseType.Oracle, DataManager.ConnectionString);
-                    flag = true;
+                    autoCommit = true;
                 }
 
                 ServiceResultEntity rEntity = new ServiceResultEntity();
                 StringBuilder sbSql = new StringBuilder();
                 #region 修改基本工资策略明细表
-                if (flag)
+                if (autoCommit)
                 {
                     oracleTrConn.Connect();
                 }
@@ -115,14 +115,14 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                 // When the caller passed in a transaction, this method neither commits nor rolls
                 // back. It returns an empty result entity, and the caller decides the outcome of
                 // the whole unit of work.
-                if (!flag)
+                if (!autoCommit)
                 {
                     return rEntity;
                 }
                 // This is reached only for a transaction created here. If no row was inserted,
                 // updated or deleted, for example a data set with no changes or only rows without
                 // a job type, everything rolls back and a fault is reported.
-                if (flag && result == 0)
+                if (autoCommit && result == 0)
                 {
                     oracleTrConn.Rollback();
                     oracleTrConn.Disconnect();
@@ -144,7 +144,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
             }
             catch (Exception e)
             {
-                if (flag && oracleTrConn.ConnState == ConnectionState.Open)
+                if (autoCommit && oracleTrConn.ConnState == ConnectionState.Open)
                 {
                     oracleTrConn.Rollback();
                     oracleTrConn.Disconnect();
@@ -365,23 +365,23 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
         /// <returns>ServiceResultEntity</returns>
         public static ServiceResultEntity EditAttendanceDetail(int AttendanceID, DataSet dsDetail, SUserInfo userInfo, IDBTransaction oracleTrConn)
         {
-            bool flag = false;
+            bool autoCommit = false;
             try
             {
                 Int32 result = 0;
 
-                // A flag records whether this method created the transaction, because only the
+                // autoCommit records whether this method created the transaction, because only the
                 // owner may connect, commit, roll back and disconnect it.
                 if (oracleTrConn == null)
                 {
                     oracleTrConn = ClsDbFactory.CreateDBTransaction(DataBaseType.Oracle, DataManager.ConnectionString);
-                    flag = true;
+                    autoCommit = true;
                 }
 
                 ServiceResultEntity rEntity = new ServiceResultEntity();
                 StringBuilder sbSql = new StringBuilder();
                 #region 修改出勤考核明细表
-                if (flag)
+                if (autoCommit)
                 {
                     oracleTrConn.Connect();
                 }
@@ -447,13 +447,13 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                 // When the caller passed in a transaction, as AddAttendance and UpdateAttendance
                 // do, no commit or rollback happens here. The returned entity is left empty, so
                 // those callers ignore it and judge success only by their own header row count.
-                if (!flag)
+                if (!autoCommit)
                 {
                     return rEntity;
                 }
                 // This is reached only for a transaction created here. If the changed rows touched
                 // zero records, the rollback leaves the database unchanged.
-                if (flag && result == 0)
+                if (autoCommit && result == 0)
                 {
                     oracleTrConn.Rollback();
                     oracleTrConn.Disconnect();
@@ -473,7 +473,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
             }
             catch (Exception e)
             {
-                if (flag && oracleTrConn.ConnState == ConnectionState.Open)
+                if (autoCommit && oracleTrConn.ConnState == ConnectionState.Open)
                 {
                     oracleTrConn.Rollback();
                     oracleTrConn.Disconnect();

@@ -483,14 +483,14 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
         {
             int result = 0;
 
-            // IsCommitted is true only when this method opens its own transaction. When the caller
+            // autoCommit is true only when this method opens its own transaction. When the caller
             // passes a transaction, the caller owns both the commit and the rollback, and this
             // method returns without touching either.
-            bool IsCommitted = false;
+            bool autoCommit = false;
             if (oracleTrConn == null)
             {
                 oracleTrConn = ClsDbFactory.CreateDBTransaction(DataBaseType.Oracle, DataManager.ConnectionString);
-                IsCommitted = true;
+                autoCommit = true;
             }
             
             ServiceResultEntity serviceResult = new ServiceResultEntity();
@@ -499,7 +499,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
 
             try
             {                
-                if (IsCommitted)
+                if (autoCommit)
                 {
                     oracleTrConn.Connect();
                 }                     
@@ -612,14 +612,14 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
 
                 // With a caller's transaction, the returned entity is left at its defaults;
                 // callers decide success from their own master-row count, not from this result.
-                if (!IsCommitted)
+                if (!autoCommit)
                 {
                     return serviceResult;
                 }
 
                 // Only the method's own transaction gets here. A change set that touches zero
                 // detail rows is rolled back and reported as a save error.
-                if (IsCommitted && result == 0)
+                if (autoCommit && result == 0)
                 {
                     oracleTrConn.Rollback();
                     oracleTrConn.Disconnect();
@@ -638,7 +638,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
             }
             catch (Exception ex)
             {
-                if (IsCommitted && oracleTrConn.ConnState == ConnectionState.Open)
+                if (autoCommit && oracleTrConn.ConnState == ConnectionState.Open)
                 {
                     oracleTrConn.Rollback();
                     oracleTrConn.Disconnect();
