@@ -1045,9 +1045,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
 
                 // Unlike the other procedure calls, this one applies no empty check. Callers get
                 // whatever tables come back, including empty ones.
-                DataSet ds = dbCon.ExecStoredProcedure("PRO_TAT_GetAllUseStrategy", parameters);
-
-                return ds;
+                return dbCon.ExecStoredProcedure("PRO_TAT_GetAllUseStrategy", parameters);
             }
             catch (Exception ex)
             {

@@ -100,7 +100,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                     rstEntity.Status = Constant.ServiceResultStatus.ConcurrencyError;
                     // The audit date stored is the system settlement date from GetAccountDate, not
                     // the server clock.
-                    rstEntity.Message = string.Format(Messages.MSG_CMN_W001, "出勤考核", "审批"); ;
+                    rstEntity.Message = string.Format(Messages.MSG_CMN_W001, "出勤考核", "审批");
                 }
                 else
                 {
@@ -510,7 +510,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
 
                     //返回结果
                     rstEntity.Status = Constant.ServiceResultStatus.ConcurrencyError;
-                    rstEntity.Message = string.Format(Messages.MSG_CMN_W001, "质量考核策略", "审批"); ;
+                    rstEntity.Message = string.Format(Messages.MSG_CMN_W001, "质量考核策略", "审批");
                 }
                 else
                 {
