@@ -121,7 +121,7 @@ namespace Brisalin.LANLEVO.PRD.Service.TATModuleLogic
                 }
                 // This is reached only for a transaction created here. If no row was inserted,
                 // updated or deleted, for example a data set with no changes or only rows without
-                // a job type, everything rolls back and a fault is reported.
+                // a job type, everything rolls back and NoData is reported.
                 if (autoCommit && result == 0)
                 {
                     oracleTrConn.Rollback();
